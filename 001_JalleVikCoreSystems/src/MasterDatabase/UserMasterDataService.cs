@@ -1,0 +1,174 @@
+using JalleVik.CoreSystems.Database.Services;
+using JalleVik.CoreSystems.Currency;
+using JalleVik.CoreSystems.GameLevels;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace JalleVik.CoreSystems.MasterDatabase
+{
+    /// <summary>
+    /// Reads and writes the single stored UserMasterData record. Each partial save loads the whole
+    /// record, changes one part and writes all of it back.
+    /// </summary>
+    public class UserMasterDataService
+    {
+        private ILocalDataService dataService;
+
+        public UserMasterDataService()
+        {
+            this.dataService = LocalDataServiceFactory.CreateDefault();
+        }
+
+        /// <summary>
+        /// Removes every stored UserMasterData entry; the next load falls back to a new object.
+        /// </summary>
+        public void DeleteAll()
+        {
+            this.dataService.DeleteDataAll<UserMasterData>();
+        }
+
+        /// <summary>
+        /// Clears the list in a freshly loaded copy, so the other stored fields are kept.
+        /// </summary>
+        public void DeleteUserCurrencies()
+        {
+            var data = LoadMasterData();
+            data.UserCurrencies.Clear();
+
+            SaveMasterData(data);
+        }
+
+        public void DeleteUserShopPackages()
+        {
+            var data = LoadMasterData();
+            data.UserShopPackages.Clear();
+
+            SaveMasterData(data);
+        }
+
+        public void DeleteUserLevelStatuses()
+        {
+            var data = LoadMasterData();
+            data.UserLevelStatuses.Clear();
+
+            SaveMasterData(data);
+        }
+
+        public void DeleteBestRunStats()
+        {
+            var data = LoadMasterData();
+            data.BestLevel = 0;
+            data.BestRevenue = 0;
+
+            SaveMasterData(data);
+        }
+
+        public UserMasterData LoadMasterData()
+        {
+            // A missing record, or list fields missing from stored data, become empty lists, so
+            // callers never get null lists.
+            var loadedData = this.dataService.LoadData<UserMasterData>() ?? new UserMasterData();
+
+            if (loadedData.UserCurrencies == null)
+            {
+                loadedData.UserCurrencies = new List<UserCurrencyDTO>();
+            }
+
+            if (loadedData.UserShopPackages == null)
+            {
+                loadedData.UserShopPackages = new List<UserShopPackageDTO>();
+            }
+
+            if (loadedData.UserLevelStatuses == null)
+            {
+                loadedData.UserLevelStatuses = new List<UserLevelStatusDTO>();
+            }
+
+            return loadedData;
+        }
+
+        public List<UserCurrencyDTO> LoadUserCurrencies()
+        {
+            UserMasterData loadedMasterData = LoadMasterData();
+            return loadedMasterData.UserCurrencies;
+        }
+
+        public List<UserShopPackageDTO> LoadUserShopPackages()
+        {
+            UserMasterData loadedMasterData = LoadMasterData();
+            return loadedMasterData.UserShopPackages;
+        }
+
+        public List<UserLevelStatusDTO> LoadUserLevelStatuses()
+        {
+            UserMasterData loadedMasterData = LoadMasterData();
+            return loadedMasterData.UserLevelStatuses;
+        }
+
+        public int LoadBestLevel()
+        {
+            UserMasterData loadedMasterData = LoadMasterData();
+            return loadedMasterData.BestLevel;
+        }
+
+        public int LoadBestRevenue()
+        {
+            UserMasterData loadedMasterData = LoadMasterData();
+            return loadedMasterData.BestRevenue;
+        }
+
+        public void SaveMasterData(UserMasterData masterData)
+        {
+            // Every save emits the data service's save event.
+            this.dataService.SaveData(masterData, emitSaveEvent: true);
+        }
+
+        public void SaveUserCurrencies(List<UserCurrencyDTO> userCurrencies)
+        {
+            var loadedMasterData = LoadMasterData();
+            // A null list is stored here as given; the next load turns it into an empty list.
+            loadedMasterData.UserCurrencies = userCurrencies;
+
+            SaveMasterData(loadedMasterData);
+        }
+
+        public void SaveUserShopPackages(List<UserShopPackageDTO> userShopPackages)
+        {
+            var loadedMasterData = LoadMasterData();
+            loadedMasterData.UserShopPackages = userShopPackages;
+
+            SaveMasterData(loadedMasterData);
+        }
+
+        public void SaveUserLevelStatuses(List<UserLevelStatusDTO> userLevelStatuses)
+        {
+            var loadedMasterData = LoadMasterData();
+            loadedMasterData.UserLevelStatuses = userLevelStatuses;
+
+            SaveMasterData(loadedMasterData);
+        }
+
+        /// <summary>
+        /// Writes the values as given; only the controller applies the keep-the-highest rule.
+        /// </summary>
+        public void SaveBestRunStats(int bestLevel, int bestRevenue)
+        {
+            var loadedMasterData = LoadMasterData();
+            loadedMasterData.BestLevel = bestLevel;
+            loadedMasterData.BestRevenue = bestRevenue;
+
+            SaveMasterData(loadedMasterData);
+        }
+
+        public void OnRelease()
+        {
+            // After release, any further call fails because there is no data service.
+            dataService = null;
+        }
+
+        public void Dispose()
+        {
+            OnRelease();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+namespace JalleVik.CoreSystems.ShopPackage
+{
+    /// <summary>
+    /// Persistence contract for the user's shop package records, keyed by package id.
+    /// </summary>
+    public interface IUserShopPackageDataStore
+    {
+        List<global::UserShopPackageDTO> LoadUserShopPackages();
+        void SaveUserShopPackage(global::UserShopPackageDTO userShopPackage);
+        void SaveUserShopPackages(List<global::UserShopPackageDTO> userShopPackages);
+        void DeleteUserShopPackage(string packageId);
+        void DeleteUserShopPackages();
+    }
+}

@@ -1,0 +1,10 @@
+namespace JalleVik.CoreSystems.ShopPackage
+{
+    /// <summary>
+    /// Raised when buying a package fails; Message carries the error text.
+    /// </summary>
+    public struct OnBuyPackageErrorEvent : global::IEvent
+    {
+        public string Message;
+    }
+}

@@ -1,0 +1,19 @@
+namespace FarmDesk.Gameplay.Feature.Card
+{
+    using JalleVik.CoreSystems.Database;
+    using JalleVik.CoreSystems.Database.Services.ResourceSOService;
+
+    /// <summary>
+    /// Loads card ScriptableObjects and keys each entry by the Id of its DTO.
+    /// </summary>
+    public class FarmCardDataConfigs : BaseDataConfigs<FarmCardSO, FarmCardDTO>
+    {
+        public FarmCardDataConfigs(ISODataLoader<FarmCardSO> loader)
+            : base(
+                loader,
+                value => value.CardDTO.Id,
+                value => value.CardDTO)
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using JalleVik.Core.UISystem.UIAttribute;
+using JalleVik.Core.UISystem.UICoreSystem;
+
+namespace JalleVik.Module.UISystem.GameplayHUD {
+    /// <summary>
+    /// Registered under the gameplay screen id and loaded from Resources at that path; not loaded
+    /// at startup, unlike the loading screen.
+    /// </summary>
+    [UILoadOnStartup(false)]
+    [UIMappingIdentifier((long)UIScreenType.Gameplay)]
+    [UILoadResourcePath("UI.MainGameplay/UI.MainGameplay")]
+    [UILoadMethod(UILoadMethod.ResourceLoad)]
+    [UnityEngine.DisallowMultipleComponent]
+    [UnityEngine.AddComponentMenu("PribeNo/UISystem/UIGameplayHandler")]
+    public class UIGameplayHandler : UIBaseHandler { }
+}

@@ -1,0 +1,15 @@
+using JalleVik.Core.UISystem.UIAttribute;
+using JalleVik.Core.UISystem.UICoreSystem;
+
+namespace JalleVik.Module.UISystem.Loading {
+    /// <summary>
+    /// Loaded at startup under the loading screen id, from Resources at that path.
+    /// </summary>
+    [UILoadOnStartup(true)]
+    [UIMappingIdentifier((long)UIScreenType.Loading)]
+    [UILoadResourcePath("UI.Loading/UI.Loading")]
+    [UILoadMethod(UILoadMethod.ResourceLoad)]
+    [UnityEngine.DisallowMultipleComponent]
+    [UnityEngine.AddComponentMenu("PribeNo/UISystem/UILoadingHandler")]
+    public class UILoadingHandler : UIBaseHandler { }
+}
