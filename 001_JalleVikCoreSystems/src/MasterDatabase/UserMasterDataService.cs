@@ -119,8 +119,8 @@ namespace JalleVik.CoreSystems.MasterDatabase
 
         public void SaveMasterData(UserMasterData masterData)
         {
-            // Every save emits the data service's save event.
-            this.dataService.SaveData(masterData, emitSaveEvent: true);
+            // Every save overwrites the stored record.
+            this.dataService.SaveData(masterData, overwrite: true);
         }
 
         public void SaveUserCurrencies(List<UserCurrencyDTO> userCurrencies)

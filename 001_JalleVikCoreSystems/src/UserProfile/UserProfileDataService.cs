@@ -27,8 +27,8 @@ namespace JalleVik.CoreSystems.UserProfile
 
         public void SaveUserProfileData(UserProfileData userProfileData)
         {
-            // Each save replaces the whole stored profile and emits the save event.
-            this.dataService.SaveData(userProfileData, emitSaveEvent: true);
+            // Each save replaces the whole stored profile.
+            this.dataService.SaveData(userProfileData, overwrite: true);
         }
 
         public void OnRelease()

@@ -1,5 +1,4 @@
 using JalleVik.Core.Common;
-using JalleVik.CoreSystems.ResourceManager;
 using System.Collections.Generic;
 using System;
 using UnityEngine;

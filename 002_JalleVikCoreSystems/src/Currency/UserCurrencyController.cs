@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Gameplay.Feature.GameResource.Script;
 using Newtonsoft.Json;
 using JalleVik.CoreSystems.ShopPackage;
 using UnityEngine;

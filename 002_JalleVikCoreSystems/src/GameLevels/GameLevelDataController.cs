@@ -1,8 +1,7 @@
 using Cysharp.Threading.Tasks;
-using Gameplay.Feature.CableMatching;
 using JalleVik.CoreSystems.Database.Services.AddressableSOService;
 using JalleVik.CoreSystems.Database.Services.ResourceSOService;
-using Service;
+using JalleVik.Core.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using JalleVik.CoreSystems.AddressableSys;
 using JalleVik.CoreSystems.Database.Services.AddressableSOService;
 using System;
 using UnityEngine;

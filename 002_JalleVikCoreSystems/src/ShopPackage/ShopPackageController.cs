@@ -242,7 +242,7 @@ namespace JalleVik.CoreSystems.ShopPackage
         {
             string index = packageDTO.ItemId;
             int requiredQuantity = packageDTO.Amount;
-            ItemShopPackageManager itemShopPackageManager =
+            IShopData itemShopPackageManager =
                 PrefixShopUtils.GetManagerTypeByPrefix(packageDTO.Prefix);
             return itemShopPackageManager?.IsEnought(index, requiredQuantity) ?? false;
         }

@@ -1,6 +1,5 @@
 using Cysharp.Threading.Tasks;
 using JalleVik.Core.Common;
-using JalleVik.CoreSystems.CurrencySystem;
 using System.Collections.Generic;
 using System.Linq;
 

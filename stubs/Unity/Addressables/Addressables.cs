@@ -44,6 +44,13 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public bool IsValid() => this.operation != null && !this.operation.Released;
 
+        /// <summary>The load is already done here, so a handler added runs at once.</summary>
+        public event Action<AsyncOperationHandle<TObject>> Completed
+        {
+            add => value?.Invoke(this);
+            remove { }
+        }
+
         internal void Release()
         {
             if (this.operation != null)

@@ -13,8 +13,8 @@ namespace JalleVik.CoreSystems.Init.Users
             // Runs after master data init, since currency is declared to depend on it.
             AddDependency<InitUserMasterData>();
             
-            userCurrencyControllerInitBinding.AddToEventNoArgs(OnInit);
-            // Init runs when the currency init event is raised; OnRelease must deregister this
+            userCurrencyControllerInitBinding.AddToEventNoArgs(base.OnInit);
+            // The step is marked done when the currency init event is raised; OnRelease must deregister this
             // same binding.
             EventBus<OnUserCurrencyInitializeEvent>.Register(userCurrencyControllerInitBinding);
         }
@@ -27,7 +27,7 @@ namespace JalleVik.CoreSystems.Init.Users
         public override void OnRelease()
         {
             base.OnRelease();
-            userCurrencyControllerInitBinding.RemoveFromEventNoArgs(OnInit);
+            userCurrencyControllerInitBinding.RemoveFromEventNoArgs(base.OnInit);
             EventBus<OnUserCurrencyInitializeEvent>.Deregister(userCurrencyControllerInitBinding);
         }
     }

@@ -10,8 +10,8 @@ namespace JalleVik.CoreSystems.Init.Users
         {
             userMasterDataControllerInitBinding = new EventBinding<OnUserMasterDataInitializeEvent>();
             
-            userMasterDataControllerInitBinding.AddToEventNoArgs(OnInit);
-            // Init runs when the master data init event is raised; OnRelease unregisters this same
+            userMasterDataControllerInitBinding.AddToEventNoArgs(base.OnInit);
+            // The step is marked done when the master data init event is raised; OnRelease unregisters this same
             // binding.
             EventBus<OnUserMasterDataInitializeEvent>.Register(userMasterDataControllerInitBinding);
         }
@@ -24,7 +24,7 @@ namespace JalleVik.CoreSystems.Init.Users
         public override void OnRelease()
         {
             base.OnRelease();
-            userMasterDataControllerInitBinding.RemoveFromEventNoArgs(OnInit);
+            userMasterDataControllerInitBinding.RemoveFromEventNoArgs(base.OnInit);
             EventBus<OnUserMasterDataInitializeEvent>.Deregister(userMasterDataControllerInitBinding);
         }
     }

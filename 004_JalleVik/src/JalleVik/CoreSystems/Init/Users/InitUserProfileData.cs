@@ -10,8 +10,8 @@ namespace JalleVik.CoreSystems.Init.Users
         {
             userProfileDataControllerInitBinding = new EventBinding<OnUserProfileDataInitializeEvent>();
             
-            userProfileDataControllerInitBinding.AddToEventNoArgs(OnInit);
-            // Init runs when the profile data init event is raised; OnRelease unregisters this
+            userProfileDataControllerInitBinding.AddToEventNoArgs(base.OnInit);
+            // The step is marked done when the profile data init event is raised; OnRelease unregisters this
             // same binding.
             EventBus<OnUserProfileDataInitializeEvent>.Register(userProfileDataControllerInitBinding);
         }
@@ -24,7 +24,7 @@ namespace JalleVik.CoreSystems.Init.Users
         public override void OnRelease()
         {
             base.OnRelease();
-            userProfileDataControllerInitBinding.RemoveFromEventNoArgs(OnInit);
+            userProfileDataControllerInitBinding.RemoveFromEventNoArgs(base.OnInit);
             EventBus<OnUserProfileDataInitializeEvent>.Deregister(userProfileDataControllerInitBinding);
         }
     }

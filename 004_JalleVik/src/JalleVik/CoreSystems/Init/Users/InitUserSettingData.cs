@@ -3,8 +3,8 @@ using JalleVik.CoreSystems.Settings;
 namespace JalleVik.CoreSystems.Init.Users
 {
     /// <summary>
-    /// Init step that waits for OnUserSettingDataInitializeEvent and then runs the settings
-    /// controller's own OnInit.
+    /// Init step that runs the settings controller's OnInit and is marked done when the
+    /// controller raises OnUserSettingDataInitializeEvent.
     /// </summary>
     public class InitUserSettingData : InitBase
     {
@@ -13,7 +13,7 @@ namespace JalleVik.CoreSystems.Init.Users
         public InitUserSettingData()
         {
             userSettingDataControllerInitBinding = new EventBinding<OnUserSettingDataInitializeEvent>();
-            userSettingDataControllerInitBinding.AddToEventNoArgs(OnInit);
+            userSettingDataControllerInitBinding.AddToEventNoArgs(base.OnInit);
             // Registration happens in the constructor, so the step listens from the moment it is
             // created, before any init order runs.
             EventBus<OnUserSettingDataInitializeEvent>.Register(userSettingDataControllerInitBinding);
@@ -29,7 +29,7 @@ namespace JalleVik.CoreSystems.Init.Users
             // The handler has to be removed and the binding deregistered so that a released step
             // never runs on a later event.
             base.OnRelease();
-            userSettingDataControllerInitBinding.RemoveFromEventNoArgs(OnInit);
+            userSettingDataControllerInitBinding.RemoveFromEventNoArgs(base.OnInit);
             EventBus<OnUserSettingDataInitializeEvent>.Deregister(userSettingDataControllerInitBinding);
         }
     }

@@ -1,0 +1,14 @@
+namespace JalleVik.CoreSystems.UserProfile
+{
+    public struct OnUserProfileDataInitializeEvent : IEvent
+    {
+    }
+
+    public struct OnUserProfileDataChangedEvent : IEvent
+    {
+    }
+
+    public struct OnUserProfileDataReleaseEvent : IEvent
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace JalleVik.CoreSystems.GameLevels
+{
+    public struct OnUserLevelUnlockedInitializeEvent : IEvent
+    {
+    }
+
+    public struct OnUserLevelUnlockedReleaseEvent : IEvent
+    {
+    }
+}

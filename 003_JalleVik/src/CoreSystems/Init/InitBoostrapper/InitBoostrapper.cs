@@ -1,0 +1,109 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace JalleVik.CoreSystems.Init.InitBoostrapper
+{
+    /// <summary>
+    /// Finds every InitBase step in the game's code and runs each once, one a frame, in dependency
+    /// order (steps with no order between them go by full type name). OnLoadStart runs before the
+    /// first step and DoAfterInitCompleted once after the last; OnDestroy releases the steps in
+    /// reverse order.
+    /// </summary>
+    public class InitBoostrapper : MonoBehaviour
+    {
+        private readonly List<InitBase> initSteps = new List<InitBase>();
+
+        public bool IsInitCompleted { get; private set; }
+
+        protected virtual void Start()
+        {
+            this.OnLoadStart();
+            this.StartCoroutine(this.RunInitSteps());
+        }
+
+        /// <summary>
+        /// Creates the steps; a subclass shows its loading view here before calling the base.
+        /// </summary>
+        protected virtual void OnLoadStart()
+        {
+            this.initSteps.Clear();
+            this.initSteps.AddRange(CreateStepsInOrder());
+        }
+
+        private IEnumerator RunInitSteps()
+        {
+            foreach (var step in this.initSteps)
+            {
+                step.Run();
+                yield return null;
+            }
+
+            this.IsInitCompleted = true;
+            this.DoAfterInitCompleted();
+        }
+
+        /// <summary>
+        /// The share of steps that have run, from 0 to 1.
+        /// </summary>
+        public float GetInitProgress()
+        {
+            if (this.initSteps.Count == 0)
+            {
+                return this.IsInitCompleted ? 1f : 0f;
+            }
+
+            return this.initSteps.Sum(step => step.Progress) / this.initSteps.Count;
+        }
+
+        protected virtual void DoAfterInitCompleted()
+        {
+        }
+
+        protected virtual void OnDestroy()
+        {
+            for (var i = this.initSteps.Count - 1; i >= 0; i--)
+            {
+                this.initSteps[i].OnRelease();
+            }
+
+            this.initSteps.Clear();
+        }
+
+        private static List<InitBase> CreateStepsInOrder()
+        {
+            var stepTypes = AppDomain.CurrentDomain.GetAssemblies()
+                .SelectMany(assembly => assembly.GetTypes())
+                .Where(type => typeof(InitBase).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+                .OrderBy(type => type.FullName, StringComparer.Ordinal)
+                .ToList();
+            var steps = stepTypes.ToDictionary(type => type, type => (InitBase)Activator.CreateInstance(type));
+
+            var ordered = new List<InitBase>();
+            var visited = new HashSet<Type>();
+            void Visit(Type type)
+            {
+                if (!steps.ContainsKey(type) || !visited.Add(type))
+                {
+                    return;
+                }
+
+                foreach (var dependency in steps[type].Dependencies)
+                {
+                    Visit(dependency);
+                }
+
+                ordered.Add(steps[type]);
+            }
+
+            foreach (var type in stepTypes)
+            {
+                Visit(type);
+            }
+
+            return ordered;
+        }
+    }
+}
