@@ -1,9 +1,9 @@
 // Part of the Unity stand-in, with no Unity counterpart: the player loop that the Player program
 // (and the tests) tick with a fixed delta. It owns the order of a frame: time, Start, Update,
-// coroutines, awaited continuations, LateUpdate, tweens, then end-of-frame destroys.
+// coroutines, awaited continuations, LateUpdate, tweens, end of frame, then destroys. Reset puts
+// the whole stand-in back to its start for tests.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -26,6 +26,12 @@ namespace StandIn
         public static event Action OnLateUpdate;
         public static event Action OnTweens;
 
+        /// <summary>After the tweens, before the destroys: WaitForEndOfFrame and LoadScene finish here.</summary>
+        public static event Action OnEndOfFrame;
+
+        /// <summary>Raised by Reset once every object is gone, so other parts of the stand-in can clear their state (tweens, say).</summary>
+        public static event Action OnReset;
+
         /// <summary>Finds live objects of a type; the scene model of the stand-in provides it.</summary>
         public static Func<Type, IEnumerable<UnityEngine.Object>> ObjectFinder { get; set; } = _ => Array.Empty<UnityEngine.Object>();
 
@@ -47,7 +53,7 @@ namespace StandIn
             }
         }
 
-        public static bool IsDontDestroyOnLoad(UnityEngine.Object target) => dontDestroyOnLoad.Contains(target);
+        public static bool IsDontDestroyOnLoad(UnityEngine.Object target) => World.IsDontDestroyOnLoad(target) || dontDestroyOnLoad.Contains(target);
 
         internal static void MarkDontDestroyOnLoad(UnityEngine.Object target)
         {
@@ -65,25 +71,47 @@ namespace StandIn
         internal static IEnumerable<UnityEngine.Object> FindObjects(Type type) => ObjectFinder(type);
 
         /// <summary>Calls a parameterless method by name, public or not, if the object's class declares one.</summary>
-        public static object InvokeMessage(object target, string methodName)
+        public static object InvokeMessage(object target, string methodName) => Messages.Send(target, methodName);
+
+        /// <summary>
+        /// Back to a clean world for tests: every object of every scene is destroyed now (with
+        /// OnDisable/OnDestroy), pending continuations, pollers, destroys, coroutines and scene
+        /// loads are dropped, Time starts again from zero, and the single loaded, active
+        /// "InitGameScene" is restored. Loaded Resources assets are kept.
+        /// </summary>
+        public static void Reset()
         {
-            for (var type = target.GetType(); type != null && type != typeof(UnityEngine.Object); type = type.BaseType)
+            World.DestroyEverything();
+            lock (posted)
             {
-                var method = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (method != null)
-                {
-                    try
-                    {
-                        return method.Invoke(target, null);
-                    }
-                    catch (TargetInvocationException e)
-                    {
-                        Debug.LogException(e.InnerException ?? e);
-                        return null;
-                    }
-                }
+                posted.Clear();
             }
-            return null;
+            lock (pollers)
+            {
+                pollers.Clear();
+            }
+            pendingDestroys.Clear();
+            dontDestroyOnLoad.Clear();
+            Time.timeScale = 1f;
+            Time.fixedDeltaTime = 0.02f;
+            Time.deltaTime = 0f;
+            Time.unscaledDeltaTime = 0f;
+            Time.time = 0f;
+            Time.unscaledTime = 0f;
+            Time.frameCount = 0;
+            try
+            {
+                OnReset?.Invoke();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+            World.RestoreInitialScenes();
+            lock (posted)
+            {
+                posted.Clear();
+            }
         }
 
         private sealed class LoopContext : SynchronizationContext
@@ -120,6 +148,7 @@ namespace StandIn
             OnLateUpdate?.Invoke();
             OnTweens?.Invoke();
             RunPosted();
+            OnEndOfFrame?.Invoke();
             RunDestroys();
         }
 

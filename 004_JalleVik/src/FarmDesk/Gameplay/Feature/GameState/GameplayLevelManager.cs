@@ -4,7 +4,6 @@ using FarmDesk.Gameplay.Feature.Deck;
 using FarmDesk.Gameplay.Feature.Harvest;
 using FarmDesk.Gameplay.Feature.Hand;
 using FarmDesk.Gameplay.Feature.Plant;
-using FarmDesk.Gameplay.Feature.Reflection;
 using FarmDesk.Gameplay.Feature.Scoring;
 using FarmDesk.Gameplay.Feature.Stacking;
 using JalleVik.CoreSystems;

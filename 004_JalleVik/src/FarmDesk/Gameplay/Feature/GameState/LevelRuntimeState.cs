@@ -1,5 +1,4 @@
 using System;
-using FarmDesk.Gameplay.Feature.LevelSelect;
 
 namespace FarmDesk.Gameplay.Feature.GameState
 {
