@@ -14,5 +14,6 @@ public enum EShowPosition
     None,
     LeftCenterScreen,
     RightCenterScreen,
-    CenterScreen
+    CenterScreen,
+    OnSelf
 }

@@ -13,7 +13,7 @@ public class PlayAudioBySoundName : MonoBehaviour
     /// </summary>
     private static readonly Dictionary<SoundName, float> LastPlayTimesBySound = new Dictionary<SoundName, float>();
 
-    [SerializeField] private SoundName soundName = SoundName.Click;
+    [SerializeField] private SoundName soundName = SoundName.SOUND_EFFECT_CLICK_BUTTON;
     [SerializeField] [Range(0f, 1f)] private float volume = 1f;
     [SerializeField] [Min(0f)] private float minPlayInterval = 0.12f;
     [SerializeField] private bool isLoop = false;
@@ -47,7 +47,7 @@ public class PlayAudioBySoundName : MonoBehaviour
             ? AudioPlayOptions.Looping(GetVolume())
             : AudioPlayOptions.OneShot(GetVolume());
         options.Pitch = GetPitch();
-        playbackHandle = manager.PlaySFXHandle(soundName, options);
+        playbackHandle = manager.PlaySFXHandle((long)soundName, options);
     }
 
     private void OnDisable()

@@ -193,7 +193,10 @@ namespace StandIn
             }
             if (token is JObject obj && !type.IsPrimitive && !type.IsEnum && type != typeof(string) && !type.IsGenericType && !IsUnityValueType(type))
             {
-                var instance = Activator.CreateInstance(type, true);
+                // Like Unity's serializer, a class without a parameterless constructor is made without one.
+                var instance = type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                    ? Activator.CreateInstance(type, true)
+                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
                 this.Populate(instance, obj);
                 return instance;
             }

@@ -19,6 +19,7 @@ namespace UnityEngine
         public static int Max(params int[] values) { var m = values[0]; foreach (var v in values) { m = Max(m, v); } return m; }
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
+        public static float Min(params float[] values) { var m = values[0]; foreach (var v in values) { m = Min(m, v); } return m; }
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);

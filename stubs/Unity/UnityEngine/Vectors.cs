@@ -221,10 +221,11 @@ namespace UnityEngine
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
         public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-        public float xMin => this.x;
-        public float yMin => this.y;
-        public float xMax => this.x + this.width;
-        public float yMax => this.y + this.height;
+        /// <summary>Setting an edge moves only that edge; the opposite one stays.</summary>
+        public float xMin { get => this.x; set { this.width += this.x - value; this.x = value; } }
+        public float yMin { get => this.y; set { this.height += this.y - value; this.y = value; } }
+        public float xMax { get => this.x + this.width; set => this.width = value - this.x; }
+        public float yMax { get => this.y + this.height; set => this.height = value - this.y; }
         public Vector2 size => new Vector2(this.width, this.height);
         public Vector2 center => new Vector2(this.x + this.width / 2f, this.y + this.height / 2f);
         public Vector2 min => new Vector2(this.xMin, this.yMin);

@@ -337,8 +337,8 @@ namespace JalleVik.Core.UISystem.UICoreSystem
         }
 
         /// <summary>
-        /// Rebuilding from the enumeration copies items top-first, which leaves the kept entries in
-        /// reverse order in the new stack.
+        /// The enumeration runs top-first, so it is reversed to rebuild the kept entries in their
+        /// order.
         /// </summary>
         public void RemoveHandlerFromStack(UIBaseHandler UIBaseHandler)
         {
@@ -347,7 +347,7 @@ namespace JalleVik.Core.UISystem.UICoreSystem
                 return;
             }
 
-            stackHandler = new Stack<UIBaseHandler>(stackHandler.Where(handler => handler != UIBaseHandler));
+            stackHandler = new Stack<UIBaseHandler>(stackHandler.Where(handler => handler != UIBaseHandler).Reverse());
         }
 
         public void HideTopHandlerInStack()

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
+using JalleVik.ValviVik.Utils;
 
 namespace JalleVik.ValviVik.VFXSystem
 {

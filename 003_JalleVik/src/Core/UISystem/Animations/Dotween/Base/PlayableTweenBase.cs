@@ -25,7 +25,7 @@ namespace JalleVik.Core.UISystem.Animations.Dotween.Base
         [SerializeField]
         protected AnimationCurve easeCurve;
         /// <summary>
-        /// -1 means endless loops, used only when playBehaviour is not PLAY_ONLY.
+        /// -1 means endless loops, used only when playBehaviour is not ONE_SHOT.
         /// </summary>
         [SerializeField]
         protected int loops = -1;
@@ -176,8 +176,8 @@ namespace JalleVik.Core.UISystem.Animations.Dotween.Base
 
         protected virtual void ApplyLoopSettings(Tween tween)
         {
-            // PLAY_ONLY keeps the tween to a single run, whatever loops holds.
-            if (playBehaviour == PlayBehaviour.PLAY_ONLY || tween == null)
+            // ONE_SHOT keeps the tween to a single run, whatever loops holds.
+            if (playBehaviour == PlayBehaviour.ONE_SHOT || tween == null)
             {
                 return;
             }
