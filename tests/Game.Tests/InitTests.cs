@@ -26,7 +26,7 @@ namespace Game.Tests
             LocatorService.ReleaseInstance<UserProfileDataController>();
             LocatorService.ReleaseInstance<UserSettingDataController>();
             var boot = new GameObject("Boot").AddComponent<InitBoostrapper>();
-            RunUntil(() => boot.IsInitCompleted
+            RunUntil(() => InitBoostrapper.IsInitCompleted
                 && LocatorService.GetInstance<FarmCardDataController>().IsInited
                 && LocatorService.GetInstance<FarmLevelDataController>().IsInited);
             return boot;
@@ -37,11 +37,11 @@ namespace Game.Tests
         {
             EngineLoop.Reset();
             var boot = new GameObject("Boot").AddComponent<InitBoostrapper>();
-            Assert.Equal(0f, boot.GetInitProgress());
+            Assert.Equal(0f, InitBoostrapper.GetInitProgress());
 
             boot = Boot();
 
-            Assert.Equal(1f, boot.GetInitProgress());
+            Assert.Equal(1f, InitBoostrapper.GetInitProgress());
             Assert.Equal(9, LocatorService.GetInstance<FarmCardDataController>().GetAllCards().Count);
             Assert.Equal(3, LocatorService.GetInstance<FarmLevelDataController>().GetAllLevels().Count);
             var fruits = LocatorService.GetInstance<HarvestFruitDataController>();

@@ -188,7 +188,7 @@ namespace StandIn
                     return;
                 }
             }
-            Thread.Sleep(0);
+            Thread.Sleep(1);
         }
 
         private static void RunPosted()

@@ -14,9 +14,9 @@ namespace JalleVik.CoreSystems.Init.InitBoostrapper
     /// </summary>
     public class InitBoostrapper : MonoBehaviour
     {
-        private readonly List<InitBase> initSteps = new List<InitBase>();
+        private static readonly List<InitBase> initSteps = new List<InitBase>();
 
-        public bool IsInitCompleted { get; private set; }
+        public static bool IsInitCompleted { get; private set; }
 
         protected virtual void Start()
         {
@@ -29,33 +29,34 @@ namespace JalleVik.CoreSystems.Init.InitBoostrapper
         /// </summary>
         protected virtual void OnLoadStart()
         {
-            this.initSteps.Clear();
-            this.initSteps.AddRange(CreateStepsInOrder());
+            IsInitCompleted = false;
+            initSteps.Clear();
+            initSteps.AddRange(CreateStepsInOrder());
         }
 
         private IEnumerator RunInitSteps()
         {
-            foreach (var step in this.initSteps)
+            foreach (var step in initSteps)
             {
                 step.Run();
                 yield return null;
             }
 
-            this.IsInitCompleted = true;
+            IsInitCompleted = true;
             this.DoAfterInitCompleted();
         }
 
         /// <summary>
-        /// The share of steps that have run, from 0 to 1.
+        /// The share of steps of the running bootstrapper that have run, from 0 to 1.
         /// </summary>
-        public float GetInitProgress()
+        public static float GetInitProgress()
         {
-            if (this.initSteps.Count == 0)
+            if (initSteps.Count == 0)
             {
-                return this.IsInitCompleted ? 1f : 0f;
+                return IsInitCompleted ? 1f : 0f;
             }
 
-            return this.initSteps.Sum(step => step.Progress) / this.initSteps.Count;
+            return initSteps.Sum(step => step.Progress) / initSteps.Count;
         }
 
         protected virtual void DoAfterInitCompleted()
@@ -64,12 +65,12 @@ namespace JalleVik.CoreSystems.Init.InitBoostrapper
 
         protected virtual void OnDestroy()
         {
-            for (var i = this.initSteps.Count - 1; i >= 0; i--)
+            for (var i = initSteps.Count - 1; i >= 0; i--)
             {
-                this.initSteps[i].OnRelease();
+                initSteps[i].OnRelease();
             }
 
-            this.initSteps.Clear();
+            initSteps.Clear();
         }
 
         private static List<InitBase> CreateStepsInOrder()

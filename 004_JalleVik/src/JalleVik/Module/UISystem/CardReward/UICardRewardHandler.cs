@@ -13,7 +13,7 @@ namespace JalleVik.Module.UISystem.CardReward
     /// </summary>
     [UILoadOnStartup(false)]
     [UILoadResourcePath("UI.CardReward/UI.CardReward")]
-    [UILoadMethod(UILoadMethod.STANDARD)]
+    [UILoadMethod(UILoadMethod.RESOURCES)]
     [UIMappingIdentifier((int)UIDatabase.UICARDREWARD)]
     [DisallowMultipleComponent]
     [AddComponentMenu("FarmDesk/UISystem/UICardRewardHandler")]

@@ -1,6 +1,5 @@
 using System;
 using FarmDesk.Gameplay.Feature.Card;
-using JalleVik.Core.Utilities.Service;
 using JalleVik.Framework.Core.AudioSystem;
 using TMPro;
 using UnityEngine;
@@ -98,7 +97,7 @@ namespace JalleVik.Module.UISystem.CardReward
             // Clicking a slot with no card does nothing, with no sound and no callback.
             if (data?.Card == null) return;
 
-            LocatorService.GetMonoInstance<AudioManager>()?.PlaySFX((long)SFXType.BUTTON_CLICK);
+            LocatorService.GetMonoInstance<AudioManager>()?.PlaySFX((long)AudioSystem.SoundName.SOUND_EFFECT_CLICK_BUTTON);
             data.OnChosen?.Invoke(data.Card);
         }
 

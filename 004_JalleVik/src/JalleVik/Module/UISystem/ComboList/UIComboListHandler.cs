@@ -13,7 +13,7 @@ namespace JalleVik.Module.UISystem.ComboList
     /// </summary>
     [UILoadOnStartup(false)]
     [UILoadResourcePath("UI.ComboList/UI.ComboList")]
-    [UILoadMethod(UILoadMethod.STANDARD)]
+    [UILoadMethod(UILoadMethod.RESOURCES)]
     [UIMappingIdentifier((int)UIDatabase.UICOMBOLIST)]
     [DisallowMultipleComponent]
     [AddComponentMenu("FarmDesk/UISystem/UIComboListHandler")]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using FarmDesk.Gameplay.Feature.Card;
 using JalleVik.AudioSystem;
 using JalleVik.Framework.Core.AudioSystem;
-using JalleVik.Framework.Locator;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -47,7 +46,7 @@ namespace JalleVik.Module.UISystem.Compost
                 return;
 
             data = newData;
-            PlaySfx(SoundName.SFX_Compost);
+            PlaySfx(SoundName.SOUND_EFFECT_COMPOST);
             // Cleared before rebuilding so every new Show starts with nothing selected.
             selectedCards.Clear();
             RebuildCards();
@@ -100,7 +99,7 @@ namespace JalleVik.Module.UISystem.Compost
                 selectedCards.Add(card);
             }
 
-            PlaySfx(SoundName.SFX_UIButtonClick);
+            PlaySfx(SoundName.SOUND_EFFECT_CLICK_BUTTON);
             RefreshSlots();
         }
 
@@ -110,7 +109,7 @@ namespace JalleVik.Module.UISystem.Compost
             if (selectedCards.Count == 0)
                 return;
 
-            PlaySfx(SoundName.SFX_CompostUploadSuccess);
+            PlaySfx(SoundName.SOUND_EFFECT_COMPOST_SUCCESS);
             // A copy is passed so the receiver is unaffected by later toggles or the clear on
             // disable.
             data?.OnConfirm?.Invoke(new List<CardInstance>(selectedCards));

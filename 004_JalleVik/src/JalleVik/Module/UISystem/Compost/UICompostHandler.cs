@@ -12,7 +12,7 @@ namespace JalleVik.Module.UISystem.Compost
     /// Loader entry for the compost screen, loaded from Resources on demand.
     /// </summary>
     [UILoadResourcePath("UI.Compost/UI.Compost")]
-    [UILoadMethod(UILoadMethod.Resources)]
+    [UILoadMethod(UILoadMethod.RESOURCES)]
     [UIMappingIdentifier(UIMappingIdentifierName.UI_Compost)]
     [UILoadOnStartup(false)]
     [DisallowMultipleComponent]

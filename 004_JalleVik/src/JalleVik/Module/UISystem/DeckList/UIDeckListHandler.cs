@@ -12,7 +12,7 @@ namespace JalleVik.Module.UISystem.DeckList
     /// Loader entry for the deck viewer, loaded from Resources on demand.
     /// </summary>
     [UILoadResourcePath("UI.DeckList/UI.DeckList")]
-    [UILoadMethod(UILoadMethod.Resources)]
+    [UILoadMethod(UILoadMethod.RESOURCES)]
     [UIMappingIdentifier(UIMappingIdentifierName.UI_DeckList)]
     [UILoadOnStartup(false)]
     [DisallowMultipleComponent]

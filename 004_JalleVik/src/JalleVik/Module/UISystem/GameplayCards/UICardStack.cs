@@ -124,12 +124,12 @@ namespace JalleVik.Module.UISystem.GameplayCards
                 targetRectTransform.DOAnchorPos(dragStartAnchoredPosition, Mathf.Max(0.01f, returnDuration), false)
                     .SetEase(returnEase)
                     .SetTarget(targetRectTransform);
-                PlaySfx(SoundName.ClosePopup);
+                PlaySfx(SoundName.SOUND_EFFECT_POPUP_CLOSE);
                 return;
             }
 
             controller?.SetBoardStackPosition(rootInstanceId, this);
-            PlaySfx(SoundName.ButtonClick);
+            PlaySfx(SoundName.SOUND_EFFECT_CLICK_BUTTON);
         }
 
         public bool ContainsCard(CardInstance card)
@@ -246,7 +246,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
 
         private static void PlaySfx(SoundName soundName)
         {
-            AudioManager.Instance?.PlaySFX((long)soundName);
+            LocatorService.GetMonoInstance<AudioManager>()?.PlaySFX((long)soundName);
         }
     }
 }

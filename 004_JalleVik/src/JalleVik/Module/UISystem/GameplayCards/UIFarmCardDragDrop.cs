@@ -111,7 +111,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
             // rather than itself.
             canvasGroup.blocksRaycasts = false;
             transform.SetAsLastSibling();
-            PlaySfx(SoundName.OpenPopup);
+            PlaySfx(SoundName.SOUND_EFFECT_POPUP_OPEN);
             MoveToPointer(eventData);
         }
 
@@ -147,7 +147,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
             // here.
             if (!result.IsSuccess)
             {
-                PlaySfx(SoundName.ClosePopup);
+                PlaySfx(SoundName.SOUND_EFFECT_POPUP_CLOSE);
                 RestorePosition();
             }
         }
@@ -258,7 +258,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
 
         private static void PlaySfx(SoundName soundName)
         {
-            AudioManager.Instance?.PlaySFX((long)soundName);
+            LocatorService.GetMonoInstance<AudioManager>()?.PlaySFX((long)soundName);
         }
     }
 }

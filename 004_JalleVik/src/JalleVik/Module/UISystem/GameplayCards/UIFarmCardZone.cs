@@ -259,7 +259,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
             // parent space; otherwise it tweens from where it is.
             if (isNewCard && controller != null && controller.TryGetDeckButtonPointIn(rectTransform.parent as RectTransform, out Vector2 deckPoint))
             {
-                PlaySfx(AudioSystem.SoundName.MoveCard);
+                PlaySfx(AudioSystem.SoundName.SOUND_EFFECT_MOVE_CARD);
                 rectTransform.anchoredPosition = deckPoint;
                 rectTransform.localScale = cardLocalScale * Mathf.Max(0.01f, dealStartScale);
                 rectTransform.localRotation = Quaternion.Euler(0f, 0f, -18f);

@@ -70,7 +70,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
             StackResult result = session.TryStackCards(sourceView.CardInstance, stackTargetCard);
             if (result.IsSuccess && result.ResultType == StackResultType.HarvestedFruit)
             {
-                PlaySfx(SoundName.IngredientHarvest);
+                PlaySfx(SoundName.SOUND_EFFECT_INGREDIENT_HARVEST);
                 // These animations must start before the refresh below, because they clone and
                 // measure views in the currently spawned stacks, which the refresh destroys and
                 // rebuilds.
@@ -79,7 +79,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
             }
             else if (result.IsSuccess)
             {
-                PlaySfx(SoundName.IngredientIngredientSuccess);
+                PlaySfx(SoundName.SOUND_EFFECT_INGREDIENT_SUCCESS);
             }
 
             // Runs on failure too, so a card whose drag was rejected is redrawn in its zone.
@@ -162,7 +162,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
             if (!session.TryPlacePotOnBoard(card))
                 return false;
 
-            PlaySfx(SoundName.IngredientIngredientSuccess);
+            PlaySfx(SoundName.SOUND_EFFECT_INGREDIENT_SUCCESS);
             // The stack entry is created with the drop point before the refresh, so the sync step
             // sees it already exists and does not assign a default slot.
             CreateBoardStack(card, anchoredPosition);
@@ -425,7 +425,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
             if (data?.DeckButtonTarget == null)
                 return;
 
-            PlaySfx(SoundName.CardFly);
+            PlaySfx(SoundName.SOUND_EFFECT_CARD_FLY);
 
             ResolveReferences();
             if (returnAnimationLayer == null)
@@ -515,7 +515,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
             if (data?.GetFruitIcon == null || data.GetHarvestTarget == null)
                 return;
 
-            PlaySfx(SoundName.IngredientHarvest);
+            PlaySfx(SoundName.SOUND_EFFECT_INGREDIENT_HARVEST);
 
             Sprite sprite = data.GetFruitIcon(fruitType);
             RectTransform target = data.GetHarvestTarget();

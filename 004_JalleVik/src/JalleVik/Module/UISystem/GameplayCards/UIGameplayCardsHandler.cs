@@ -13,7 +13,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
     /// first requested rather than at startup.
     /// </summary>
     [UILoadResourcePath("UI.GameplayCards/UI.GameplayCards")]
-    [UILoadMethod(UILoadMethod.Resources)]
+    [UILoadMethod(UILoadMethod.RESOURCES)]
     [UIMappingIdentifier(UIMappingIdentifierName.UI_GameplayCards)]
     [UILoadOnStartup(false)]
     [DisallowMultipleComponent]

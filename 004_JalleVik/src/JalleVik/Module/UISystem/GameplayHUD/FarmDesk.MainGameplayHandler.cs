@@ -1,4 +1,8 @@
 using JalleVik.Core.UISystem.UIAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadMethodAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadOnStartupAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadResourcePathAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UIMappingIdentifierAttribute;
 using JalleVik.Core.UISystem.UICoreSystem;
 
 namespace JalleVik.Module.UISystem.GameplayHUD {
@@ -9,7 +13,7 @@ namespace JalleVik.Module.UISystem.GameplayHUD {
     [UILoadOnStartup(false)]
     [UIMappingIdentifier((long)UIScreenType.Gameplay)]
     [UILoadResourcePath("UI.MainGameplay/UI.MainGameplay")]
-    [UILoadMethod(UILoadMethod.ResourceLoad)]
+    [UILoadMethod(UILoadMethod.RESOURCES)]
     [UnityEngine.DisallowMultipleComponent]
     [UnityEngine.AddComponentMenu("PribeNo/UISystem/UIGameplayHandler")]
     public class UIGameplayHandler : UIBaseHandler { }

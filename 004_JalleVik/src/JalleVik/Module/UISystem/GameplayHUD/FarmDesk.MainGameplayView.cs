@@ -245,7 +245,7 @@ namespace JalleVik.Module.UISystem.GameplayHUD {
             }
 
             if (visible) {
-                PlaySfx(SoundName.UI_StageFailed);
+                PlaySfx(SoundName.SOUND_EFFECT_PLAY_FAIL);
             }
         }
 
@@ -355,7 +355,7 @@ namespace JalleVik.Module.UISystem.GameplayHUD {
             data.MaxTurn = turnbaseData.MaxTurnCount;
             SetTurn(turnbaseData.CurrentTurn, turnbaseData.MaxTurnCount);
             if (turnAdvanced) {
-                PlaySfx(SoundName.Ui_ClickNextDay);
+                PlaySfx(SoundName.SOUND_EFFECT_NEXT_DAY);
                 ShowDayBanner(turnbaseData.CurrentTurn);
             }
             // Updated after the comparison so the next event is compared against this one.
@@ -370,7 +370,7 @@ namespace JalleVik.Module.UISystem.GameplayHUD {
 
             data.MomentumLevel = harvestSoldEvent.Result.MomentumLevel;
             SetMomentum(data.MomentumLevel);
-            PlaySfx(SoundName.UISellCards);
+            PlaySfx(SoundName.SOUND_EFFECT_SELL_CARDS);
             ShowComboBanner(harvestSoldEvent.Result);
         }
 

@@ -117,9 +117,9 @@ namespace JalleVik.Module.UISystem.GameplayHUD
         {
             gameObject.SetActive(true);
 
-            // The combo row appears only from TwoMatch upward in the enum order; reordering
+            // The combo row appears only from Pair upward in the enum order; reordering
             // ComboType changes which combos show it.
-            var showCombo = data.ComboType >= ComboType.TwoMatch;
+            var showCombo = data.ComboType >= ComboType.Pair;
             var showMomentum = data.MomentumLevel > 0;
 
             if (comboHorizontal != null)

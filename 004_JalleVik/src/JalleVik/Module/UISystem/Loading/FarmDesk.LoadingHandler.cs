@@ -1,4 +1,8 @@
 using JalleVik.Core.UISystem.UIAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadMethodAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadOnStartupAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadResourcePathAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UIMappingIdentifierAttribute;
 using JalleVik.Core.UISystem.UICoreSystem;
 
 namespace JalleVik.Module.UISystem.Loading {
@@ -8,7 +12,7 @@ namespace JalleVik.Module.UISystem.Loading {
     [UILoadOnStartup(true)]
     [UIMappingIdentifier((long)UIScreenType.Loading)]
     [UILoadResourcePath("UI.Loading/UI.Loading")]
-    [UILoadMethod(UILoadMethod.ResourceLoad)]
+    [UILoadMethod(UILoadMethod.RESOURCES)]
     [UnityEngine.DisallowMultipleComponent]
     [UnityEngine.AddComponentMenu("PribeNo/UISystem/UILoadingHandler")]
     public class UILoadingHandler : UIBaseHandler { }

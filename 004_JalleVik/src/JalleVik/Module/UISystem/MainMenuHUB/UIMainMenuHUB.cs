@@ -1,4 +1,8 @@
 using JalleVik.Core.UISystem.UIAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadMethodAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadOnStartupAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadResourcePathAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UIMappingIdentifierAttribute;
 using JalleVik.Core.UISystem.UICoreSystem;
 using UnityEngine;
 using UnityEngine.UI;
@@ -63,7 +67,7 @@ namespace JalleVik.Module.UISystem.MainMenuHUB
 	[UILoadOnStartup(false)]
 	[UIMappingIdentifier(7)]
 	[UILoadResourcePath("UI.MainMenuHUB/UI.MainMenuHUB")]
-	[UILoadMethod(UILoadMethod.Resources)]
+	[UILoadMethod(UILoadMethod.RESOURCES)]
 	[DisallowMultipleComponent]
 	[AddComponentMenu("PribeNo/UISystem/UIMainMenuHUBHandler")]
 	// UI runtime do nguoi dung tu dat vi tri trong prefab; config chi load path/identifier.

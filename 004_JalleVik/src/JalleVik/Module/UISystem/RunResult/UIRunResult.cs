@@ -1,4 +1,8 @@
 using JalleVik.Core.UISystem.UIAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadMethodAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadOnStartupAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadResourcePathAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UIMappingIdentifierAttribute;
 using JalleVik.Core.UISystem.UICoreSystem;
 using System;
 using TMPro;
@@ -101,7 +105,7 @@ namespace JalleVik.Module.UISystem.RunResult
 	[UILoadOnStartup(false)]
 	[UIMappingIdentifier(26)]
 	[UILoadResourcePath("UI.RunResult/UI.RunResult")]
-	[UILoadMethod(UILoadMethod.Resources)]
+	[UILoadMethod(UILoadMethod.RESOURCES)]
 	[DisallowMultipleComponent]
 	[AddComponentMenu("FarmDesk/UISystem/UIRunResultHandler")]
 	// UI runtime do nguoi dung tu dat vi tri trong prefab; config chi load path/identifier.

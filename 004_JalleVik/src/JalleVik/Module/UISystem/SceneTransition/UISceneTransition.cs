@@ -1,6 +1,10 @@
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using JalleVik.Core.UISystem.UIAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadMethodAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadOnStartupAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UILoadResourcePathAttribute;
+using JalleVik.Core.UISystem.UIAttribute.UIMappingIdentifierAttribute;
 using JalleVik.Core.UISystem.UICoreSystem;
 using UnityEngine;
 using UnityEngine.UI;
@@ -340,7 +344,7 @@ namespace JalleVik.Module.UISystem.SceneTransition
 	[UILoadOnStartup(true)]
 	[UIMappingIdentifier(5)]
 	[UILoadResourcePath("UI.SceneTransition/UI.SceneTransition")]
-	[UILoadMethod(UILoadMethod.Resources)]
+	[UILoadMethod(UILoadMethod.RESOURCES)]
 	[DisallowMultipleComponent]
 	[AddComponentMenu("PribeNo/UISystem/UISceneTransitionHandler")]
 	// UI runtime do nguoi dung tu dat vi tri trong prefab; config chi load path/identifier.

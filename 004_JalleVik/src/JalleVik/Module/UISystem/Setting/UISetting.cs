@@ -91,7 +91,7 @@ namespace JalleVik.Module.UISystem.Setting
         public override void Show(params object[] parameter)
         {
             // The click sound plays even when no valid Data is passed in.
-            LocatorService.GetMonoInstance<AudioManager>()?.PlaySFX((long)AudioID.SFX_BTN_CLICK);
+            LocatorService.GetMonoInstance<AudioManager>()?.PlaySFX((long)AudioSystem.SoundName.SOUND_EFFECT_CLICK_BUTTON);
 
             // Without Data as the first parameter the earlier data stays and the view is not
             // refreshed.

@@ -14,7 +14,7 @@ namespace JalleVik.Module.UISystem.Setting
     [UILoadOnStartup(false)]
     [UIMappingIdentifier((long)UINameID.Setting)]
     [UILoadResourcePath("UI.Setting/UI.Setting")]
-    [UILoadMethod(UILoadMethod.Manual)]
+    [UILoadMethod(UILoadMethod.RESOURCES)]
     [DisallowMultipleComponent]
     [AddComponentMenu("PribeNo/UISystem/UISettingsHandler")]
     public class UISettingsHandler : UIBaseHandler

@@ -14,7 +14,7 @@ namespace JalleVik.Module.UISystem.Splash
     [UILoadOnStartup(true)]
     [UIMappingIdentifier((long)UINameID.Splash)]
     [UILoadResourcePath("UI/Splash/UISplash")]
-    [UILoadMethod(UILoadMethod.Manual)]
+    [UILoadMethod(UILoadMethod.RESOURCES)]
     [DisallowMultipleComponent]
     [AddComponentMenu("PribeNo/UISystem/UISplashHandler")]
     public class UISplashHandler : UIBaseHandler
