@@ -71,6 +71,7 @@ namespace JalleVik.CoreSystems.Init.InitBoostrapper
             }
 
             initSteps.Clear();
+            IsInitCompleted = false;
         }
 
         private static List<InitBase> CreateStepsInOrder()
