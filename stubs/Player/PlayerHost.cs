@@ -112,15 +112,25 @@ namespace StandIn.Player
         {
             foreach (Transform child in parent)
             {
-                if (!child.gameObject.activeInHierarchy)
+                var group = child.GetComponent<CanvasGroup>();
+                if (!child.gameObject.activeInHierarchy || (group != null && group.alpha <= 0f))
                 {
                     continue;
                 }
                 var card = child.GetComponent<UIFarmCard>();
-                if (card != null && card.CardInstance != null)
+                if (card != null)
                 {
-                    writer.WriteLine("  card " + this.Name(child.gameObject, card.CardInstance.CardId) + CardDetails(card));
+                    // A card view with no card is a copy flying back to the deck: not a card on view.
+                    if (card.CardInstance != null)
+                    {
+                        writer.WriteLine("  card " + this.Name(child.gameObject, card.CardInstance.CardId) + CardDetails(card));
+                    }
                     continue;
+                }
+                var image = child.GetComponent<Image>();
+                if (image != null && image.sprite != null && image.enabled)
+                {
+                    writer.WriteLine("  image " + CleanName(child.name) + ": " + image.sprite.name);
                 }
                 var text = child.GetComponent<TMP_Text>();
                 if (text != null && !string.IsNullOrEmpty(text.text))
@@ -182,9 +192,9 @@ namespace StandIn.Player
                 return;
             }
             var eventData = new PointerEventData(EventSystem.current) { position = Centre(target), button = PointerEventData.InputButton.Left };
-            target.GetComponentInParent<IPointerDownHandler>()?.OnPointerDown(eventData);
-            target.GetComponentInParent<IPointerUpHandler>()?.OnPointerUp(eventData);
-            var handler = target.GetComponentInParent<IPointerClickHandler>();
+            Handler<IPointerDownHandler>(target)?.OnPointerDown(eventData);
+            Handler<IPointerUpHandler>(target)?.OnPointerUp(eventData);
+            var handler = Handler<IPointerClickHandler>(target);
             if (handler == null)
             {
                 this.output.WriteLine(name + " takes no click");
@@ -220,8 +230,9 @@ namespace StandIn.Player
             var end = Centre(target);
             var eventData = new PointerEventData(EventSystem.current) { position = start, button = PointerEventData.InputButton.Left };
             eventData.pointerPressRaycast = new RaycastResult { gameObject = source };
-            source.GetComponentInParent<IPointerDownHandler>()?.OnPointerDown(eventData);
-            source.GetComponentInParent<IBeginDragHandler>()?.OnBeginDrag(eventData);
+            Handler<IPointerDownHandler>(source)?.OnPointerDown(eventData);
+            var dragged = Handler<IBeginDragHandler>(source);
+            dragged?.OnBeginDrag(eventData);
             const int steps = 5;
             for (var i = 1; i <= steps; i++)
             {
@@ -229,11 +240,30 @@ namespace StandIn.Player
                 eventData.delta = next - eventData.position;
                 eventData.position = next;
                 eventData.pointerCurrentRaycast = TopHit(eventData, source);
-                source.GetComponentInParent<IDragHandler>()?.OnDrag(eventData);
+                (dragged as IDragHandler)?.OnDrag(eventData);
                 EngineLoop.Tick();
             }
-            source.GetComponentInParent<IEndDragHandler>()?.OnEndDrag(eventData);
-            source.GetComponentInParent<IPointerUpHandler>()?.OnPointerUp(eventData);
+            (dragged as IEndDragHandler)?.OnEndDrag(eventData);
+            Handler<IPointerUpHandler>(source)?.OnPointerUp(eventData);
+        }
+
+        /// <summary>
+        /// The handler that the event system picks: the first enabled behaviour on the object or
+        /// its parents that takes the event.
+        /// </summary>
+        private static T Handler<T>(GameObject start) where T : class
+        {
+            for (var node = start.transform; node != null; node = node.parent)
+            {
+                foreach (var component in node.GetComponents<T>())
+                {
+                    if (component is Behaviour behaviour && behaviour.isActiveAndEnabled)
+                    {
+                        return component;
+                    }
+                }
+            }
+            return null;
         }
 
         private static RaycastResult TopHit(PointerEventData eventData, GameObject dragged)

@@ -175,6 +175,7 @@ namespace StandIn
             while (Time.unscaledTime < end)
             {
                 Tick(deltaTime);
+                WaitForBackgroundWork();
             }
         }
 

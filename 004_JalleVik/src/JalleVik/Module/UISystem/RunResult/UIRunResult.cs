@@ -24,6 +24,8 @@ namespace JalleVik.Module.UISystem.RunResult
 		[SerializeField] private TextMeshProUGUI comboCountText;
 		[SerializeField] private TextMeshProUGUI fruitHarvestedText;
 		[SerializeField] private TextMeshProUGUI levelReachedText;
+		[SerializeField] private TextMeshProUGUI bestLevelText;
+		[SerializeField] private TextMeshProUGUI bestRevenueText;
 		[SerializeField] private Button retryButton;
 		[SerializeField] private Button mainMenuButton;
 
@@ -61,6 +63,8 @@ namespace JalleVik.Module.UISystem.RunResult
 			comboCountText?.SetText("{0}", data.ComboCount);
 			fruitHarvestedText?.SetText("{0}", data.FruitHarvestedCount);
 			levelReachedText?.SetText("{0}", data.LevelReached);
+			bestLevelText?.SetText("{0}", data.BestLevel);
+			bestRevenueText?.SetText("{0}", data.BestRevenue);
 		}
 
 		private void OnRetryClicked()
@@ -93,7 +97,7 @@ namespace JalleVik.Module.UISystem.RunResult
 			public int ComboCount;
 			public int FruitHarvestedCount;
 			/// <summary>
-			/// Best values are carried but not shown by this screen.
+			/// Best values over all runs, as saved.
 			/// </summary>
 			public int BestLevel;
 			public int BestRevenue;
