@@ -13,11 +13,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>
-    /// The launch, the settings and the scene transition, through the Player's own boot scene and
-    /// typed input.
-    /// </summary>
-    public class PlayerTests : TestWorld
+    /// <summary>Tests played through the Player: a fresh launch and typed lines.</summary>
+    public abstract class PlayerTestBase : TestWorld
     {
         protected readonly StringWriter Output = new StringWriter();
 
@@ -36,7 +33,14 @@ namespace Game.Tests
             host.Execute(line);
             return this.Output.ToString();
         }
+    }
 
+    /// <summary>
+    /// The launch, the settings and the scene transition, through the Player's own boot scene and
+    /// typed input.
+    /// </summary>
+    public class PlayerTests : PlayerTestBase
+    {
         private static bool MusicPlaying(string clip) =>
             Object.FindObjectsOfType<AudioSource>().Any(source => source.isPlaying && source.loop && source.clip != null && source.clip.name == clip);
 

@@ -71,7 +71,7 @@ namespace Cysharp.Threading.Tasks
         /// <summary>Completes when the given predicate first holds, checked once a frame.</summary>
         public static UniTask WaitUntil(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
         {
-            var source = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var source = new TaskCompletionSource<bool>();
             EngineLoop.AddPoller(() =>
             {
                 if (cancellationToken.IsCancellationRequested)
@@ -239,7 +239,7 @@ namespace Cysharp.Threading.Tasks
     /// <summary>A task that the caller completes.</summary>
     public class UniTaskCompletionSource
     {
-        private readonly TaskCompletionSource<bool> source = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+        private readonly TaskCompletionSource<bool> source = new TaskCompletionSource<bool>();
 
         public UniTask Task => new UniTask(this.source.Task);
 
@@ -252,7 +252,7 @@ namespace Cysharp.Threading.Tasks
 
     public class UniTaskCompletionSource<T>
     {
-        private readonly TaskCompletionSource<T> source = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+        private readonly TaskCompletionSource<T> source = new TaskCompletionSource<T>();
 
         public UniTask<T> Task => new UniTask<T>(this.source.Task);
 
