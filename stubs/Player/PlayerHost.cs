@@ -83,7 +83,7 @@ namespace StandIn.Player
                     return true;
             }
             EngineLoop.RunFor(SettleSeconds);
-            return !Application.QuitRequested;
+            return true;
         }
 
         /// <summary>Prints each screen on view with its texts, buttons, sliders and cards.</summary>

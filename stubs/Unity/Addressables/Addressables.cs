@@ -36,10 +36,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public AsyncOperationStatus Status => this.operation == null ? AsyncOperationStatus.None : this.operation.Status;
 
-        public bool IsDone => this.operation != null;
-
-        public float PercentComplete => this.operation == null ? 0f : 1f;
-
         public Task<TObject> Task => System.Threading.Tasks.Task.FromResult(this.Result);
 
         public bool IsValid() => this.operation != null && !this.operation.Released;

@@ -95,10 +95,6 @@ namespace UnityEngine.InputSystem.Controls
 
         public bool isPressed => Time.frameCount >= this.changedFrame ? this.down : !this.down;
 
-        public bool wasPressedThisFrame => this.down && Time.frameCount == this.changedFrame;
-
-        public bool wasReleasedThisFrame => !this.down && Time.frameCount == this.changedFrame;
-
         /// <summary>Stand-in only: presses or releases the button from the next frame on.</summary>
         public void SetPressed(bool pressed)
         {

@@ -94,7 +94,7 @@ namespace StandIn
                     {
                         continue;
                     }
-                    if (field.IsPublic || field.IsDefined(typeof(SerializeField), false) || field.IsDefined(typeof(SerializeReference), false))
+                    if (field.IsPublic || field.IsDefined(typeof(SerializeField), false))
                     {
                         yield return field;
                     }

@@ -86,9 +86,6 @@ namespace StandIn
             var copy = GameObject.CreateDetached(source.name, sourceTransform is RectTransform);
             copy.activeSelfValue = source.activeSelfValue;
             copy.tag = source.tag;
-            copy.layer = source.layer;
-            copy.isStatic = source.isStatic;
-            copy.hideFlags = source.hideFlags;
             map[source] = copy;
 
             var transform = copy.transform;
@@ -132,7 +129,6 @@ namespace StandIn
             var copy = (ScriptableObject)Activator.CreateInstance(original.GetType(), true);
             CopySerializedFields(original, copy, new Dictionary<object, UnityEngine.Object>(ReferenceEqualityComparer.Instance), 0);
             copy.name = original.name + "(Clone)";
-            copy.hideFlags = original.hideFlags;
             Messages.Send(copy, "Awake");
             Messages.Send(copy, "OnEnable");
             return copy;
@@ -151,7 +147,7 @@ namespace StandIn
             var list = new List<FieldInfo>();
             foreach (var field in AssetReader.SerializedFields(type))
             {
-                if (field.IsDefined(typeof(SerializeReference), false) || IsSerializableType(field.FieldType, 0))
+                if (IsSerializableType(field.FieldType, 0))
                 {
                     list.Add(field);
                 }
@@ -203,12 +199,11 @@ namespace StandIn
         {
             foreach (var field in SerializableFields(source.GetType()))
             {
-                var byReference = field.IsDefined(typeof(SerializeReference), false);
-                field.SetValue(target, CopyValue(field.GetValue(source), field.FieldType, map, depth, byReference));
+                field.SetValue(target, CopyValue(field.GetValue(source), field.FieldType, map, depth));
             }
         }
 
-        private static object CopyValue(object value, Type declaredType, Dictionary<object, UnityEngine.Object> map, int depth, bool byReference)
+        private static object CopyValue(object value, Type declaredType, Dictionary<object, UnityEngine.Object> map, int depth)
         {
             if (value is UnityEngine.Object unityObject)
             {
@@ -217,7 +212,7 @@ namespace StandIn
             if (value == null)
             {
                 // Unity's serializer never leaves a list, array or plain serializable class null.
-                if (byReference || depth >= MaxDepth || typeof(UnityEngine.Object).IsAssignableFrom(declaredType))
+                if (depth >= MaxDepth || typeof(UnityEngine.Object).IsAssignableFrom(declaredType))
                 {
                     return null;
                 }
@@ -242,7 +237,7 @@ namespace StandIn
             }
             if (depth >= MaxDepth)
             {
-                return byReference ? value : null;
+                return null;
             }
             if (value is Array array)
             {
@@ -250,7 +245,7 @@ namespace StandIn
                 var copy = Array.CreateInstance(element, array.Length);
                 for (var i = 0; i < array.Length; i++)
                 {
-                    copy.SetValue(CopyValue(array.GetValue(i), element, map, depth + 1, byReference), i);
+                    copy.SetValue(CopyValue(array.GetValue(i), element, map, depth + 1), i);
                 }
                 return copy;
             }
@@ -260,7 +255,7 @@ namespace StandIn
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var item in (IList)value)
                 {
-                    list.Add(CopyValue(item, element, map, depth + 1, byReference));
+                    list.Add(CopyValue(item, element, map, depth + 1));
                 }
                 return list;
             }
@@ -274,7 +269,7 @@ namespace StandIn
                 CopySerializedFields(value, value, map, depth + 1);
                 return value;
             }
-            if (!byReference && !IsSerializableType(type, 0))
+            if (!IsSerializableType(type, 0))
             {
                 return value;
             }

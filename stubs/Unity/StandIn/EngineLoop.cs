@@ -93,7 +93,6 @@ namespace StandIn
             pendingDestroys.Clear();
             dontDestroyOnLoad.Clear();
             Time.timeScale = 1f;
-            Time.fixedDeltaTime = 0.02f;
             Time.deltaTime = 0f;
             Time.unscaledDeltaTime = 0f;
             Time.time = 0f;
@@ -258,8 +257,5 @@ namespace StandIn
                 dontDestroyOnLoad.Remove(target);
             }
         }
-
-        /// <summary>True when called on the thread that ticks the loop (or before the first tick).</summary>
-        public static bool IsLoopThread => loopThreadId < 0 || loopThreadId == Environment.CurrentManagedThreadId;
     }
 }

@@ -104,7 +104,6 @@ namespace StandIn
             {
                 go.tag = (string)node["tag"];
             }
-            go.layer = (int?)node["layer"] ?? 0;
             if (parent != null)
             {
                 go.transform.AttachRaw(parent);

@@ -1,7 +1,7 @@
 // Part of the Unity stand-in, with no Unity counterpart: the scene/object model behind
 // GameObject, MonoBehaviour and SceneManager. It keeps the scenes and their root objects, sends
 // the lifecycle messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), runs
-// coroutines and Invoke, advances scene loads, and resets everything for tests.
+// coroutines, advances scene loads, and resets everything for tests.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +15,6 @@ namespace StandIn
     {
         public int Handle;
         public string Name;
-        public int BuildIndex;
         public bool IsLoaded;
         public bool Unloading;
         public bool Gone;
@@ -36,16 +35,6 @@ namespace StandIn
         private const int WaitAsyncOperation = 5;
         private const float TimeEpsilon = 1E-05f;
 
-        private sealed class InvokeEntry
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public float Time;
-            public float Repeat;
-            public int Frame;
-            public bool Cancelled;
-        }
-
         private sealed class SceneOperation
         {
             public AsyncOperation Operation;
@@ -57,12 +46,9 @@ namespace StandIn
         }
 
         private static readonly Dictionary<int, SceneData> handles = new Dictionary<int, SceneData>();
-        private static readonly List<string> buildScenes = new List<string>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         private static readonly List<SceneOperation> sceneOperations = new List<SceneOperation>();
-        private static readonly Dictionary<Type, int> executionOrders = new Dictionary<Type, int>();
         private static int nextHandle;
         private static bool installed;
 
@@ -99,25 +85,17 @@ namespace StandIn
 
         private static void CreateInitialScenes()
         {
-            buildScenes.Add(InitialSceneName);
             var initial = NewScene(InitialSceneName);
             initial.IsLoaded = true;
             Scenes.Add(initial);
             ActiveSceneData = initial;
             DontDestroyScene = NewScene(DontDestroyOnLoadSceneName);
-            DontDestroyScene.BuildIndex = -1;
             DontDestroyScene.IsLoaded = true;
         }
 
         private static SceneData NewScene(string name)
         {
-            var index = buildScenes.IndexOf(name);
-            if (index < 0)
-            {
-                buildScenes.Add(name);
-                index = buildScenes.Count - 1;
-            }
-            var scene = new SceneData { Handle = ++nextHandle, Name = name, BuildIndex = index };
+            var scene = new SceneData { Handle = ++nextHandle, Name = name };
             handles[scene.Handle] = scene;
             return scene;
         }
@@ -141,8 +119,6 @@ namespace StandIn
         }
 
         internal static SceneData GetScene(int handle) => handle != 0 && handles.TryGetValue(handle, out var scene) ? scene : null;
-
-        internal static string BuildSceneName(int buildIndex) => buildIndex >= 0 && buildIndex < buildScenes.Count ? buildScenes[buildIndex] : null;
 
         internal static void DontDestroyOnLoad(UnityEngine.Object target)
         {
@@ -391,22 +367,10 @@ namespace StandIn
             {
                 UnregisterBehaviour(behaviour);
                 StopCoroutines(behaviour, null);
-                CancelInvoke(behaviour, null);
             }
         }
 
         // ---- Start, Update, LateUpdate ----------------------------------------------------------
-
-        private static int ExecutionOrder(Type type)
-        {
-            if (!executionOrders.TryGetValue(type, out var order))
-            {
-                var attribute = (DefaultExecutionOrder)Attribute.GetCustomAttribute(type, typeof(DefaultExecutionOrder), true);
-                order = attribute?.order ?? 0;
-                executionOrders[type] = order;
-            }
-            return order;
-        }
 
         internal static void RegisterBehaviour(MonoBehaviour behaviour)
         {
@@ -414,13 +378,7 @@ namespace StandIn
             {
                 return;
             }
-            var order = ExecutionOrder(behaviour.GetType());
-            var index = behaviours.Count;
-            while (index > 0 && ExecutionOrder(behaviours[index - 1].GetType()) > order)
-            {
-                index--;
-            }
-            behaviours.Insert(index, behaviour);
+            behaviours.Add(behaviour);
         }
 
         internal static void UnregisterBehaviour(MonoBehaviour behaviour) => behaviours.Remove(behaviour);
@@ -462,7 +420,7 @@ namespace StandIn
                     var result = Messages.Send(behaviour, "Start");
                     if (result is IEnumerator routine && IsRunning(behaviour.owner))
                     {
-                        StartCoroutine(behaviour, routine, "Start");
+                        StartCoroutine(behaviour, routine);
                     }
                 }
             }
@@ -485,9 +443,9 @@ namespace StandIn
 
         // ---- Coroutines -------------------------------------------------------------------------
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var coroutine = new Coroutine(owner, routine, methodName);
+            var coroutine = new Coroutine(owner, routine);
             coroutines.Add(coroutine);
             Step(coroutine);
             return coroutine;
@@ -601,7 +559,6 @@ namespace StandIn
 
         private static void RunCoroutines()
         {
-            RunInvokes();
             foreach (var coroutine in coroutines.ToArray())
             {
                 if (!coroutine.finished && IsReady(coroutine))
@@ -629,91 +586,6 @@ namespace StandIn
                 }
             }
             coroutines.RemoveAll(c => c.finished);
-        }
-
-        // ---- Invoke -----------------------------------------------------------------------------
-
-        internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float repeatRate)
-        {
-            invokes.Add(new InvokeEntry { Owner = owner, Method = methodName, Time = Time.time + Mathf.Max(0f, time), Repeat = repeatRate, Frame = Time.frameCount });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string methodName)
-        {
-            foreach (var entry in invokes)
-            {
-                if (ReferenceEquals(entry.Owner, owner) && (methodName == null || entry.Method == methodName))
-                {
-                    entry.Cancelled = true;
-                }
-            }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName) =>
-            invokes.Exists(e => !e.Cancelled && ReferenceEquals(e.Owner, owner) && (methodName == null || e.Method == methodName));
-
-        private static void RunInvokes()
-        {
-            foreach (var entry in invokes.ToArray())
-            {
-                if (entry.Cancelled)
-                {
-                    continue;
-                }
-                if (entry.Owner.IsDestroyed)
-                {
-                    entry.Cancelled = true;
-                    continue;
-                }
-                if (Time.frameCount <= entry.Frame || Time.time < entry.Time - TimeEpsilon)
-                {
-                    continue;
-                }
-                if (entry.Repeat > 0f)
-                {
-                    entry.Time += entry.Repeat;
-                }
-                else
-                {
-                    entry.Cancelled = true;
-                }
-                var method = Messages.Find(entry.Owner.GetType(), entry.Method);
-                if (method == null)
-                {
-                    Debug.LogError("Trying to Invoke method: " + entry.Owner.GetType().Name + "." + entry.Method + " couldn't be called.");
-                    entry.Cancelled = true;
-                    continue;
-                }
-                Messages.Call(entry.Owner, method, null);
-            }
-            invokes.RemoveAll(e => e.Cancelled);
-        }
-
-        // ---- SendMessage ------------------------------------------------------------------------
-
-        internal static bool SendMessageTo(GameObject go, string methodName, object value)
-        {
-            var received = false;
-            foreach (var c in go.components.ToArray())
-            {
-                if (!(c is MonoBehaviour) || c.IsDestroyed)
-                {
-                    continue;
-                }
-                for (var type = c.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-                {
-                    var method = Array.Find(
-                        type.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly),
-                        m => m.Name == methodName && m.GetParameters().Length <= 1);
-                    if (method != null)
-                    {
-                        Messages.Call(c, method, method.GetParameters().Length == 0 ? null : new[] { value });
-                        received = true;
-                        break;
-                    }
-                }
-            }
-            return received;
         }
 
         // ---- Scene loading ----------------------------------------------------------------------
@@ -799,12 +671,7 @@ namespace StandIn
                         UnloadNow(other);
                     }
                 }
-                if (previous != scene)
-                {
-                    SceneManager.RaiseActiveSceneChanged(new Scene(previous.Handle), new Scene(scene.Handle));
-                }
             }
-            SceneManager.RaiseSceneLoaded(new Scene(scene.Handle), operation.Mode);
             operation.Operation.Finish();
         }
 
@@ -844,11 +711,6 @@ namespace StandIn
                     operation.Operation.Finish();
                 }
             }
-            if (newActive != null)
-            {
-                SceneManager.RaiseActiveSceneChanged(new Scene(scene.Handle), new Scene(newActive.Handle));
-            }
-            SceneManager.RaiseSceneUnloaded(new Scene(scene.Handle));
         }
 
         internal static bool SetActiveScene(SceneData scene)
@@ -861,20 +723,10 @@ namespace StandIn
             {
                 return true;
             }
-            var previous = ActiveSceneData;
             ActiveSceneData = scene;
-            SceneManager.RaiseActiveSceneChanged(new Scene(previous.Handle), new Scene(scene.Handle));
             return true;
         }
 
-        /// <summary>A new empty loaded scene, added now (SceneManager.CreateScene).</summary>
-        internal static SceneData CreateScene(string name)
-        {
-            var scene = NewScene(name);
-            scene.IsLoaded = true;
-            Scenes.Add(scene);
-            return scene;
-        }
 
         // ---- Reset ------------------------------------------------------------------------------
 
@@ -910,7 +762,6 @@ namespace StandIn
                 coroutine.Stop();
             }
             coroutines.Clear();
-            invokes.Clear();
             behaviours.Clear();
             sceneOperations.Clear();
         }
@@ -926,12 +777,9 @@ namespace StandIn
             DontDestroyScene.Gone = true;
             Scenes.Clear();
             handles.Clear();
-            buildScenes.Clear();
             behaviours.Clear();
             coroutines.Clear();
-            invokes.Clear();
             sceneOperations.Clear();
-            SceneManager.ClearEvents();
             CreateInitialScenes();
         }
     }

@@ -17,13 +17,6 @@ namespace Cysharp.Threading.Tasks
         Canceled
     }
 
-    public enum DelayType
-    {
-        DeltaTime,
-        UnscaledDeltaTime,
-        Realtime
-    }
-
     public enum PlayerLoopTiming
     {
         Update,
@@ -64,10 +57,6 @@ namespace Cysharp.Threading.Tasks
 
         public static UniTask<T> FromResult<T>(T value) => new UniTask<T>(Task.FromResult(value));
 
-        public static UniTask FromException(Exception exception) => new UniTask(Task.FromException(exception));
-
-        public static UniTask FromCanceled(CancellationToken cancellationToken = default) => new UniTask(Task.FromCanceled(cancellationToken.IsCancellationRequested ? cancellationToken : new CancellationToken(true)));
-
         /// <summary>Completes when the given predicate first holds, checked once a frame.</summary>
         public static UniTask WaitUntil(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
         {
@@ -89,30 +78,11 @@ namespace Cysharp.Threading.Tasks
             return new UniTask(source.Task);
         }
 
-        public static UniTask WaitWhile(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default) =>
-            WaitUntil(() => !predicate(), timing, cancellationToken);
-
         /// <summary>Completes after the given game time (scaled unless told otherwise).</summary>
         public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
         {
-            return Delay(TimeSpan.FromMilliseconds(millisecondsDelay), ignoreTimeScale ? DelayType.UnscaledDeltaTime : DelayType.DeltaTime, delayTiming, cancellationToken);
-        }
-
-        public static UniTask Delay(TimeSpan delayTimeSpan, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
-        {
-            return Delay(delayTimeSpan, ignoreTimeScale ? DelayType.UnscaledDeltaTime : DelayType.DeltaTime, delayTiming, cancellationToken);
-        }
-
-        public static UniTask Delay(int millisecondsDelay, DelayType delayType, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
-        {
-            return Delay(TimeSpan.FromMilliseconds(millisecondsDelay), delayType, delayTiming, cancellationToken);
-        }
-
-        public static UniTask Delay(TimeSpan delayTimeSpan, DelayType delayType, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
-        {
-            var scaled = delayType == DelayType.DeltaTime;
-            var end = (scaled ? Time.time : Time.unscaledTime) + (float)delayTimeSpan.TotalSeconds;
-            return WaitUntil(() => (scaled ? Time.time : Time.unscaledTime) >= end, delayTiming, cancellationToken);
+            var end = (ignoreTimeScale ? Time.unscaledTime : Time.time) + millisecondsDelay / 1000f;
+            return WaitUntil(() => (ignoreTimeScale ? Time.unscaledTime : Time.time) >= end, delayTiming, cancellationToken);
         }
 
         public static UniTask DelayFrame(int delayFrameCount, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
@@ -123,24 +93,6 @@ namespace Cysharp.Threading.Tasks
 
         /// <summary>Completes on the next frame.</summary>
         public static UniTask Yield(PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default) => DelayFrame(1, timing, cancellationToken);
-
-        public static UniTask Yield(CancellationToken cancellationToken) => DelayFrame(1, PlayerLoopTiming.Update, cancellationToken);
-
-        public static UniTask NextFrame(CancellationToken cancellationToken = default) => DelayFrame(1, PlayerLoopTiming.Update, cancellationToken);
-
-        public static UniTask WhenAll(params UniTask[] tasks) => new UniTask(Task.WhenAll(Array.ConvertAll(tasks, t => t.AsTask())));
-
-        public static UniTask WhenAll(System.Collections.Generic.IEnumerable<UniTask> tasks) => WhenAll(System.Linq.Enumerable.ToArray(tasks));
-
-        public static UniTask<T[]> WhenAll<T>(params UniTask<T>[] tasks) => new UniTask<T[]>(Task.WhenAll(Array.ConvertAll(tasks, t => t.AsTask())));
-
-        public static UniTask<T[]> WhenAll<T>(System.Collections.Generic.IEnumerable<UniTask<T>> tasks) => WhenAll(System.Linq.Enumerable.ToArray(tasks));
-
-        public static UniTask Create(Func<UniTask> factory) => factory();
-
-        public static void Void(Func<UniTask> asyncAction) => asyncAction().Forget();
-
-        public static UniTask<T> Create<T>(Func<UniTask<T>> factory) => factory();
 
         public readonly struct Awaiter : ICriticalNotifyCompletion
         {
@@ -178,11 +130,6 @@ namespace Cysharp.Threading.Tasks
         public UniTask(Task<T> task)
         {
             this.task = task;
-        }
-
-        public UniTask(T result)
-        {
-            this.task = Task.FromResult(result);
         }
 
         public UniTaskStatus Status => UniTask.StatusOf(this.task);
@@ -226,14 +173,6 @@ namespace Cysharp.Threading.Tasks
         {
             task.AsTask().ContinueWith(t => EngineLoop.Post(() => Debug.LogException(t.Exception.InnerException ?? t.Exception)), TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously);
         }
-
-        public static void Forget<T>(this UniTask<T> task) => Forget((UniTask)task);
-
-        public static UniTask AsUniTask(this Task task) => new UniTask(task);
-
-        public static UniTask<T> AsUniTask<T>(this Task<T> task) => new UniTask<T>(task);
-
-        public static UniTask AttachExternalCancellation(this UniTask task, CancellationToken cancellationToken) => task;
     }
 
     /// <summary>A task that the caller completes.</summary>
@@ -244,24 +183,8 @@ namespace Cysharp.Threading.Tasks
         public UniTask Task => new UniTask(this.source.Task);
 
         public bool TrySetResult() => this.source.TrySetResult(true);
-
-        public bool TrySetCanceled(CancellationToken cancellationToken = default) => this.source.TrySetCanceled(cancellationToken);
-
-        public bool TrySetException(Exception exception) => this.source.TrySetException(exception);
     }
 
-    public class UniTaskCompletionSource<T>
-    {
-        private readonly TaskCompletionSource<T> source = new TaskCompletionSource<T>();
-
-        public UniTask<T> Task => new UniTask<T>(this.source.Task);
-
-        public bool TrySetResult(T result) => this.source.TrySetResult(result);
-
-        public bool TrySetCanceled(CancellationToken cancellationToken = default) => this.source.TrySetCanceled(cancellationToken);
-
-        public bool TrySetException(Exception exception) => this.source.TrySetException(exception);
-    }
 }
 
 namespace Cysharp.Threading.Tasks.CompilerServices

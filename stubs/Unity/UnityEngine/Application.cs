@@ -15,13 +15,6 @@ namespace UnityEngine
         ReachableViaLocalAreaNetwork
     }
 
-    public enum RuntimePlatform
-    {
-        WindowsEditor = 7,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
-    }
-
     public static class Application
     {
         public const string DataDirVariable = "UNITY_STANDIN_DATA_DIR";
@@ -50,40 +43,8 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath => AppContext.BaseDirectory;
-
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-
-        public static bool isPlaying => true;
-
-        public static bool isEditor => false;
-
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-
-        public static string version => "1.0";
-
-        public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; }
-
         /// <summary>Set by the host (the Player or a test) to say whether the network is up.</summary>
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-
-        /// <summary>True once Quit has been called; the Player stops its loop then.</summary>
-        public static bool QuitRequested { get; set; }
-
-        public static event Action quitting;
-
-        public static void Quit()
-        {
-            QuitRequested = true;
-            quitting?.Invoke();
-        }
-
-        public static void OpenURL(string url)
-        {
-            Debug.Log("[Application] OpenURL " + url);
-        }
     }
 
     /// <summary>Key-value store kept as one JSON file, PlayerPrefs.json, in the data folder.</summary>
@@ -119,8 +80,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out var v) && (v is double || v is long) ? Convert.ToSingle(v) : defaultValue;
 
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-
-        public static bool HasKey(string key) => Values.ContainsKey(key);
 
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
 

@@ -5,8 +5,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; set; } = 1f;
-        public int samples => (int)(this.length * this.frequency);
         public int frequency { get; set; } = 44100;
-        public int channels { get; set; } = 1;
     }
 }

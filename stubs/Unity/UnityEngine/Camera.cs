@@ -17,7 +17,7 @@ namespace UnityEngine
             get
             {
                 var cameras = Array.FindAll(FindObjectsByType<Camera>(FindObjectsSortMode.None), c => c.isActiveAndEnabled);
-                return Array.Find(cameras, c => c.CompareTag("MainCamera")) ?? (cameras.Length > 0 ? cameras[0] : null);
+                return Array.Find(cameras, c => c.tag == "MainCamera") ?? (cameras.Length > 0 ? cameras[0] : null);
             }
         }
 

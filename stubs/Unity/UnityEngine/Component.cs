@@ -42,8 +42,6 @@ namespace UnityEngine
             set => this.owner.tag = value;
         }
 
-        public bool CompareTag(string tag) => this.owner.CompareTag(tag);
-
         /// <summary>Whether OnEnable/OnDisable apply to this component now (a Behaviour's enabled flag).</summary>
         internal virtual bool WantsEnable => true;
 
@@ -77,10 +75,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => this.owner.GetComponent(type);
 
-        public bool TryGetComponent<T>(out T component) => this.owner.TryGetComponent(out component);
-
-        public bool TryGetComponent(Type type, out Component component) => this.owner.TryGetComponent(type, out component);
-
         public T[] GetComponents<T>() => this.owner.GetComponents<T>();
 
         public void GetComponents<T>(List<T> results) => this.owner.GetComponents(results);
@@ -106,12 +100,6 @@ namespace UnityEngine
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => this.owner.GetComponentsInParent<T>(includeInactive);
 
         public void GetComponentsInParent<T>(bool includeInactive, List<T> results) => this.owner.GetComponentsInParent(includeInactive, results);
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            this.owner.SendMessage(methodName, value, options);
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            this.owner.BroadcastMessage(methodName, parameter, options);
     }
 
     /// <summary>A component that can be enabled and disabled.</summary>
@@ -138,11 +126,5 @@ namespace UnityEngine
         public bool isActiveAndEnabled => this.enableCalled && !this.IsDestroyed;
 
         internal override bool WantsEnable => this.enabledValue;
-    }
-
-    public enum SendMessageOptions
-    {
-        RequireReceiver,
-        DontRequireReceiver
     }
 }

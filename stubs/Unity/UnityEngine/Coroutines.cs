@@ -1,6 +1,6 @@
 // Stand-in for Unity's coroutine types: Coroutine, YieldInstruction, WaitForSeconds,
-// WaitForSecondsRealtime, WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction,
-// WaitUntil and WaitWhile. StandIn.World steps the coroutines from the player loop.
+// WaitForEndOfFrame, CustomYieldInstruction and WaitUntil. StandIn.World steps the coroutines
+// from the player loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator root;
-        internal readonly string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool finished;
 
@@ -26,11 +25,10 @@ namespace UnityEngine
         internal float waitUntilTime;
         internal object waitOn;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator root)
         {
             this.owner = owner;
             this.root = root;
-            this.methodName = methodName;
             this.stack.Push(root);
         }
 
@@ -58,11 +56,6 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>There is no physics step here: waits one frame.</summary>
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     /// <summary>A yield instruction that waits while keepWaiting is true, checked once a frame.</summary>
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -75,38 +68,6 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    /// <summary>Waits the given seconds of unscaled time, counted from its first check.</summary>
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private float end = -1f;
-
-        public float waitTime { get; set; }
-
-        public WaitForSecondsRealtime(float time)
-        {
-            this.waitTime = time;
-        }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (this.end < 0f)
-                {
-                    this.end = Time.realtimeSinceStartup + this.waitTime;
-                }
-                if (Time.realtimeSinceStartup < this.end - 1E-05f)
-                {
-                    return true;
-                }
-                this.end = -1f;
-                return false;
-            }
-        }
-
-        public override void Reset() => this.end = -1f;
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction
     {
         private readonly Func<bool> predicate;
@@ -117,17 +78,5 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting => !this.predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => this.predicate();
     }
 }

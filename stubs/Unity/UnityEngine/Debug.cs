@@ -34,19 +34,13 @@ namespace UnityEngine
 
         public static void Log(object message, Object context) => Write(string.Empty, message);
 
-        public static void LogFormat(string format, params object[] args) => Write(string.Empty, string.Format(format, args));
-
         public static void LogWarning(object message) => Write("[warning] ", message);
 
         public static void LogWarning(object message, Object context) => Write("[warning] ", message);
 
-        public static void LogWarningFormat(string format, params object[] args) => Write("[warning] ", string.Format(format, args));
-
         public static void LogError(object message) => Write("[error] ", message);
 
         public static void LogError(object message, Object context) => Write("[error] ", message);
-
-        public static void LogErrorFormat(string format, params object[] args) => Write("[error] ", string.Format(format, args));
 
         public static void LogException(Exception exception) => Write("[exception] ", exception);
 
@@ -59,7 +53,5 @@ namespace UnityEngine
                 Write("[assert] ", message ?? "Assertion failed");
             }
         }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
     }
 }

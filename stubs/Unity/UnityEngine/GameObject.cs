@@ -63,10 +63,6 @@ namespace UnityEngine
             set => this.tagValue = string.IsNullOrEmpty(value) ? "Untagged" : value;
         }
 
-        public int layer { get; set; }
-
-        public bool isStatic { get; set; }
-
         public bool activeSelf => this.activeSelfValue;
 
         /// <summary>Active itself and all its parents.</summary>
@@ -96,8 +92,6 @@ namespace UnityEngine
         }
 
         internal StandIn.SceneData OwnerScene => this.transformValue.root.owner.rootScene;
-
-        public bool CompareTag(string tag) => this.tagValue == tag;
 
         /// <summary>Sends OnEnable or OnDisable down the hierarchy when the active state in the scene changes.</summary>
         public void SetActive(bool value)
@@ -230,30 +224,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public Component GetComponent(string type)
-        {
-            foreach (var c in this.components)
-            {
-                if ((c.GetType().Name == type || c.GetType().FullName == type) && !c.IsDestroyed)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = this.GetComponent<T>();
-            return component != null;
-        }
-
-        public bool TryGetComponent(Type type, out Component component)
-        {
-            component = this.GetComponent(type);
-            return component != null;
         }
 
         public T[] GetComponents<T>()
@@ -440,36 +410,6 @@ namespace UnityEngine
             }
         }
 
-        // ---- Messages ---------------------------------------------------------------------------
-
-        /// <summary>Calls the named method (no parameter, or one) on every MonoBehaviour of this object.</summary>
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            var received = StandIn.World.SendMessageTo(this, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options) => this.SendMessage(methodName, null, options);
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            var received = false;
-            foreach (var t in this.transformValue.SelfAndDescendants())
-            {
-                if (t.owner.activeInHierarchy)
-                {
-                    received |= StandIn.World.SendMessageTo(t.owner, methodName, parameter);
-                }
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-            }
-        }
-
         // ---- Finding ----------------------------------------------------------------------------
 
         /// <summary>The first active object with that name; a name with '/' is matched as a path from a parent.</summary>
@@ -502,33 +442,6 @@ namespace UnityEngine
                 t = t.parentTransform;
             }
             return !fromRoot || t == null;
-        }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in StandIn.World.AllGameObjects(false))
-            {
-                if (go.CompareTag(tag))
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in StandIn.World.AllGameObjects(false))
-            {
-                if (go.CompareTag(tag))
-                {
-                    list.Add(go);
-                }
-            }
-            return list.ToArray();
         }
     }
 }

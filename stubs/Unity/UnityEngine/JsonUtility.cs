@@ -49,7 +49,5 @@ namespace UnityEngine
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, Settings);
 
         public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, Settings);
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.MonoBehaviour: the base of game scripts. Messages (Awake, OnEnable,
 // Start, Update, LateUpdate, OnDisable, OnDestroy) are non-public methods found by name and called
-// by StandIn.World from the player loop; coroutines and Invoke run there too.
+// by StandIn.World from the player loop; coroutines run there too.
 using System;
 using System.Collections;
 using System.Threading;
@@ -11,11 +11,6 @@ namespace UnityEngine
     {
         /// <summary>Start has been sent.</summary>
         internal bool started;
-
-        /// <summary>Cancelled when this behaviour (or its GameObject) is destroyed.</summary>
-        public CancellationToken destroyCancellationToken => this.GetDestroyToken();
-
-        public bool useGUILayout { get; set; } = true;
 
         internal override void OnEnableInternal() => StandIn.World.RegisterBehaviour(this);
 
@@ -35,26 +30,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + this.name + "' is inactive!");
                 return null;
             }
-            return StandIn.World.StartCoroutine(this, routine, null);
-        }
-
-        /// <summary>Starts the IEnumerator-returning method of that name (with at most one argument).</summary>
-        public Coroutine StartCoroutine(string methodName, object value = null)
-        {
-            var method = value == null
-                ? StandIn.Messages.Find(this.GetType(), methodName)
-                : this.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            var routine = (IEnumerator)StandIn.Messages.Call(this, method, method.GetParameters().Length == 0 ? null : new[] { value });
-            if (routine == null || !StandIn.World.IsRunning(this.gameObject))
-            {
-                return null;
-            }
-            return StandIn.World.StartCoroutine(this, routine, methodName);
+            return StandIn.World.StartCoroutine(this, routine);
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -72,24 +48,5 @@ namespace UnityEngine
                 StandIn.World.StopCoroutines(this, c => c.root == routine);
             }
         }
-
-        public void StopCoroutine(string methodName) => StandIn.World.StopCoroutines(this, c => c.methodName == methodName);
-
-        public void StopAllCoroutines() => StandIn.World.StopCoroutines(this, null);
-
-        /// <summary>Calls the named parameterless method after time seconds (game time).</summary>
-        public void Invoke(string methodName, float time) => StandIn.World.AddInvoke(this, methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => StandIn.World.AddInvoke(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => StandIn.World.CancelInvoke(this, null);
-
-        public void CancelInvoke(string methodName) => StandIn.World.CancelInvoke(this, methodName);
-
-        public bool IsInvoking() => StandIn.World.IsInvoking(this, null);
-
-        public bool IsInvoking(string methodName) => StandIn.World.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

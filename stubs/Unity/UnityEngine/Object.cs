@@ -23,8 +23,6 @@ namespace UnityEngine
             set => this.nameValue = value ?? string.Empty;
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => this.instanceId;
 
         public override string ToString() => this.name + " (" + this.GetType().Name + ")";
@@ -64,14 +62,6 @@ namespace UnityEngine
                 return;
             }
             StandIn.EngineLoop.ScheduleDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
-        {
-            if (IsAlive(obj))
-            {
-                obj.DestroyNow();
-            }
         }
 
         /// <summary>Runs the destruction; objects with a hierarchy override it and call MarkDestroyed.</summary>
@@ -135,12 +125,6 @@ namespace UnityEngine
             StandIn.World.DontDestroyOnLoad(target);
         }
 
-        public static T FindObjectOfType<T>() where T : Object => FindAnyObjectByType<T>();
-
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => FindAnyObjectByType<T>(includeInactive ? FindObjectsInactive.Include : FindObjectsInactive.Exclude);
-
-        public static Object FindObjectOfType(Type type) => FindAnyObjectByType(type);
-
         public static T FindAnyObjectByType<T>() where T : Object => (T)FindAnyObjectByType(typeof(T));
 
         public static T FindAnyObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object => (T)FindAnyObjectByType(typeof(T), findObjectsInactive);
@@ -197,19 +181,5 @@ namespace UnityEngine
     {
         None,
         InstanceID
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
     }
 }

@@ -8,20 +8,6 @@ namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
-
-        public enum Edge
-        {
-            Left,
-            Right,
-            Top,
-            Bottom
-        }
-
         private Vector2 anchorMinValue = new Vector2(0.5f, 0.5f);
         private Vector2 anchorMaxValue = new Vector2(0.5f, 0.5f);
         private Vector2 pivotValue = new Vector2(0.5f, 0.5f);
@@ -57,16 +43,6 @@ namespace UnityEngine
         {
             get => this.anchoredPositionValue;
             set => this.anchoredPositionValue = value;
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get => new Vector3(this.anchoredPositionValue.x, this.anchoredPositionValue.y, this.localPositionValue.z);
-            set
-            {
-                this.anchoredPositionValue = new Vector2(value.x, value.y);
-                this.localPositionValue.z = value.z;
-            }
         }
 
         /// <summary>The lower left corner relative to the lower left anchor.</summary>
@@ -144,47 +120,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sets sizeDelta so that the rect has this size along the axis with the current anchors.</summary>
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var i = (int)axis;
-            var parentSize = i == 0 ? this.ParentRect.width : this.ParentRect.height;
-            var delta = this.sizeDeltaValue;
-            if (i == 0)
-            {
-                delta.x = size - parentSize * (this.anchorMaxValue.x - this.anchorMinValue.x);
-            }
-            else
-            {
-                delta.y = size - parentSize * (this.anchorMaxValue.y - this.anchorMinValue.y);
-            }
-            this.sizeDeltaValue = delta;
-        }
-
-        /// <summary>Anchors the rect to one edge of the parent at the inset, with the given size.</summary>
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            var vertical = edge == Edge.Top || edge == Edge.Bottom;
-            var anchor = edge == Edge.Top || edge == Edge.Right ? 1f : 0f;
-            var sign = anchor == 1f ? -1f : 1f;
-            if (!vertical)
-            {
-                this.anchorMinValue.x = anchor;
-                this.anchorMaxValue.x = anchor;
-                this.sizeDeltaValue.x = size;
-                var pivotShare = anchor == 1f ? 1f - this.pivotValue.x : this.pivotValue.x;
-                this.anchoredPositionValue.x = sign * (inset + size * pivotShare);
-            }
-            else
-            {
-                this.anchorMinValue.y = anchor;
-                this.anchorMaxValue.y = anchor;
-                this.sizeDeltaValue.y = size;
-                var pivotShare = anchor == 1f ? 1f - this.pivotValue.y : this.pivotValue.y;
-                this.anchoredPositionValue.y = sign * (inset + size * pivotShare);
-            }
-        }
-
         /// <summary>The rect's corners in local space: bottom left, top left, top right, bottom right.</summary>
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
@@ -213,8 +148,6 @@ namespace UnityEngine
                 fourCornersArray[i] = this.TransformPoint(fourCornersArray[i]);
             }
         }
-
-        public void ForceUpdateRectTransforms() { }
 
         /// <summary>Copies the layout values of another RectTransform (used by Instantiate).</summary>
         internal void CopyLayoutFrom(RectTransform other)

@@ -73,8 +73,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public static void UnloadAsset(Object assetToUnload) { }
-
         public static AsyncOperation UnloadUnusedAssets() => AsyncOperation.Completed();
 
         private static IEnumerable<string> FilesFor(string path)

@@ -7,12 +7,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space
-    {
-        World,
-        Self
-    }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform parentTransform;
@@ -44,10 +38,6 @@ namespace UnityEngine
                 return t;
             }
         }
-
-        public int childCount => this.children.Count;
-
-        public bool hasChanged { get; set; }
 
         public void SetParent(Transform parent) => this.SetParent(parent, true);
 
@@ -137,15 +127,6 @@ namespace UnityEngine
             this.localScaleValue = old.localScaleValue;
         }
 
-        public Transform GetChild(int index)
-        {
-            if (index < 0 || index >= this.children.Count)
-            {
-                throw new UnityException("Transform child out of bounds");
-            }
-            return this.children[index];
-        }
-
         private IList Siblings => this.parentTransform != null ? (IList)this.parentTransform.children : this.owner.rootScene?.Roots;
 
         public int GetSiblingIndex()
@@ -171,8 +152,6 @@ namespace UnityEngine
             index = Mathf.Clamp(index, 0, siblings.Count);
             siblings.Insert(index, item);
         }
-
-        public void SetAsFirstSibling() => this.SetSiblingIndex(0);
 
         public void SetAsLastSibling() => this.SetSiblingIndex(int.MaxValue);
 
@@ -223,15 +202,6 @@ namespace UnityEngine
                 }
             }
             return false;
-        }
-
-        /// <summary>Moves every child to the root of the scene, keeping its world position.</summary>
-        public void DetachChildren()
-        {
-            foreach (var child in this.children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
         }
 
         /// <summary>The children at the time of the call, in sibling order.</summary>
@@ -304,18 +274,6 @@ namespace UnityEngine
 
         public Vector3 forward => Rotate(this.rotation, Vector3.forward);
 
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.rotation = rotation;
-            this.position = position;
-        }
-
-        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation)
-        {
-            this.localRotation = localRotation;
-            this.localPosition = localPosition;
-        }
-
         /// <summary>A point from this transform's local space to world space.</summary>
         public Vector3 TransformPoint(Vector3 position)
         {
@@ -334,38 +292,6 @@ namespace UnityEngine
         }
 
         public Vector3 InverseTransformPoint(float x, float y, float z) => this.InverseTransformPoint(new Vector3(x, y, z));
-
-        /// <summary>A direction from local to world space (rotation only).</summary>
-        public Vector3 TransformDirection(Vector3 direction) => Rotate(this.rotation, direction);
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Rotate(Inverse(this.rotation), direction);
-
-        /// <summary>A vector from local to world space (rotation and scale).</summary>
-        public Vector3 TransformVector(Vector3 vector) => this.TransformPoint(vector) - this.TransformPoint(Vector3.zero);
-
-        public Vector3 InverseTransformVector(Vector3 vector) => this.InverseTransformPoint(vector) - this.InverseTransformPoint(Vector3.zero);
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            this.position += relativeTo == Space.World ? translation : this.TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => this.Translate(new Vector3(x, y, z), relativeTo);
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            var delta = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                this.localRotation = Multiply(this.localRotationValue, delta);
-            }
-            else
-            {
-                this.rotation = Multiply(delta, this.rotation);
-            }
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) => this.Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
 
         // ---- Quaternion helpers (the stand-in's Quaternion keeps only its data) -----------------
 
