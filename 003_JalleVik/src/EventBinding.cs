@@ -17,15 +17,6 @@ public class EventBinding<T> : IEventBinding<T> where T : IEvent
         this.OnEvent = onEvent;
     }
 
-    public EventBinding(Action onEventNoArgs)
-    {
-        this.OnEventNoArgs = onEventNoArgs;
-    }
-
-    public void Add(Action<T> onEvent) => this.OnEvent += onEvent;
-
-    public void Remove(Action<T> onEvent) => this.OnEvent -= onEvent;
-
     public void AddToEventNoArgs(Action onEventNoArgs) => this.OnEventNoArgs += onEventNoArgs;
 
     public void RemoveFromEventNoArgs(Action onEventNoArgs) => this.OnEventNoArgs -= onEventNoArgs;

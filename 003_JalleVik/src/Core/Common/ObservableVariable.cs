@@ -36,9 +36,5 @@ namespace JalleVik.Core.Common
                 this.OnValueChanged?.Invoke(value);
             }
         }
-
-        public static implicit operator T(ObservableVariable<T> variable) => variable.value;
-
-        public override string ToString() => this.value?.ToString() ?? string.Empty;
     }
 }
