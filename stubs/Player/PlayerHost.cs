@@ -227,7 +227,7 @@ namespace StandIn.Player
                 return;
             }
             var start = Centre(source);
-            var end = Centre(target);
+            var end = targetName == "board" ? FreeBoardPoint(target, source) : Centre(target);
             var eventData = new PointerEventData(EventSystem.current) { position = start, button = PointerEventData.InputButton.Left };
             eventData.pointerPressRaycast = new RaycastResult { gameObject = source };
             Handler<IPointerDownHandler>(source)?.OnPointerDown(eventData);
@@ -277,6 +277,35 @@ namespace StandIn.Player
         {
             var zone = UnityEngine.Object.FindObjectsOfType<UIFarmCardZone>().FirstOrDefault(z => z.ZoneType == UIFarmCardZoneType.Board && z.gameObject.activeInHierarchy);
             return zone == null ? null : (zone.CardContainer != null ? zone.CardContainer.gameObject : zone.gameObject);
+        }
+
+        /// <summary>
+        /// Where a player drops a card on the board: its centre while that is free, else the
+        /// nearest point, in steps of a card's size, where the card fits on the board and covers
+        /// nothing that lies there, so every card placed stays in reach.
+        /// </summary>
+        private static Vector2 FreeBoardPoint(GameObject board, GameObject card)
+        {
+            var area = ScreenRect(board.transform as RectTransform);
+            var size = ((RectTransform)card.transform).rect.size;
+            var step = size + new Vector2(20f, 20f);
+            var covered = board.GetComponentsInChildren<RectTransform>().Where(r => r.gameObject != board).Select(ScreenRect).ToList();
+            var columns = (int)(area.width / step.x);
+            var rows = (int)(area.height / step.y);
+            var free = Enumerable.Range(-columns, 2 * columns + 1)
+                .SelectMany(i => Enumerable.Range(-rows, 2 * rows + 1).Select(j => new Rect(area.center.x + i * step.x - size.x / 2f, area.center.y + j * step.y - size.y / 2f, size.x, size.y)))
+                .Where(spot => spot.xMin >= area.xMin && spot.xMax <= area.xMax && spot.yMin >= area.yMin && spot.yMax <= area.yMax)
+                .Where(spot => !covered.Any(other => spot.xMin < other.xMax && spot.xMax > other.xMin && spot.yMin < other.yMax && spot.yMax > other.yMin))
+                .OrderBy(spot => (spot.center - area.center).sqrMagnitude);
+            return free.Select(spot => spot.center).DefaultIfEmpty(area.center).First();
+        }
+
+        private static Rect ScreenRect(RectTransform rect)
+        {
+            var corners = new Vector3[4];
+            rect.GetWorldCorners(corners);
+            float xMin = corners.Min(c => c.x), yMin = corners.Min(c => c.y);
+            return new Rect(xMin, yMin, corners.Max(c => c.x) - xMin, corners.Max(c => c.y) - yMin);
         }
 
         private static Vector2 Centre(GameObject target)

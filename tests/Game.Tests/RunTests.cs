@@ -7,6 +7,7 @@ using JalleVik.Core.UISystem;
 using JalleVik.Core.UISystem.UICoreSystem;
 using JalleVik.Module.UISystem.GameplayCards;
 using StandIn.Player;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -121,14 +122,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PotDraggedOntoEmptyBoard_BecomesASecondStack()
+        public void PotsDraggedOntoEmptyBoard_BecomeStacksApart_EachTakesItsOwnSeed()
         {
             this.StartRun();
-            var screen = this.Play("drag " + Cards(this.Deal(FarmCardType.Pot), "Hand", "Pot")[0] + " board");
+            var screen = this.Play("drag " + Cards(this.Deal(FarmCardType.Pot, FarmCardType.Pot, FarmCardType.Seed, FarmCardType.Seed), "Hand", "Pot")[0] + " board");
 
             Assert.Equal(2, Cards(screen, "Board", "Pot").Count);
             Assert.Equal(new[] { "1/7", "1/7" }, Texts(screen, "StackCount"));
             Assert.Equal(4, Cards(screen, "Hand").Count);
+
+            screen = this.Play("drag " + Cards(screen, "Hand", "Pot")[0] + " board");
+            var stacks = UnityEngine.Object.FindObjectsOfType<UICardStack>().Select(stack => (Vector2)stack.transform.position).ToList();
+            Assert.Equal(3, stacks.Count);
+            Assert.All(stacks, a => Assert.Single(stacks, b => Vector2.Distance(a, b) < 140f));
+            var placed = Cards(screen, "Board", "Pot").Skip(1).ToList();
+            screen = this.Play("drag " + Cards(screen, "Hand", "Seed")[0] + " " + placed[0]);
+            screen = this.Play("drag " + Cards(screen, "Hand", "Seed")[0] + " " + placed[1]);
+
+            Assert.Equal(new[] { "1/7", "2/7", "2/7" }, Texts(screen, "StackCount"));
+            Assert.Empty(Cards(screen, "Hand", "Seed"));
         }
 
         [Fact]
@@ -184,6 +196,10 @@ namespace Game.Tests
             Assert.DoesNotContain("image BasketFruit", screen);
             Assert.Contains("button SellButton (off)", screen);
             Assert.Equal("25/40", Text(this.Play("click SellButton"), "MoneyText"));
+
+            screen = this.Play("wait 3");
+            Assert.DoesNotContain("ComboNameText", screen);
+            Assert.DoesNotContain("PayoutText", screen);
         }
 
         [Fact]
@@ -260,6 +276,8 @@ namespace Game.Tests
             Assert.Equal(new[] { "x1", "x1.5", "x2", "x2.5", "x3", "x4" }, Texts(screen, "ComboMultiplier"));
             Assert.Equal(new[] { "Tomato", "Blueberry", "Lemon", "Strawberry", "Watermelon" }, Texts(screen, "FruitName"));
             Assert.Equal(new[] { "3", "4", "5", "6", "8" }, Texts(screen, "FruitValue"));
+            Assert.Equal(2, Regex.Matches(Regex.Match(screen, @"ComboName(?:#\d+)?: Pair\n(?:(?!  text ComboName).*\n)*").Value, "image ExampleIcon: Strawberry\n").Count);
+            Assert.Equal(5, Regex.Matches(screen, @"image FruitIcon: (\w+)\n  text FruitName(?:#\d+)?: \1\n").Count);
             Assert.DoesNotContain("== ComboList", this.Play("click CloseButton"));
         }
 

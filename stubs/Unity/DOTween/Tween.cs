@@ -204,6 +204,11 @@ namespace DG.Tweening
             {
                 return 0f;
             }
+            if (time >= this.FullDuration)
+            {
+                // The end, exactly: a yoyo with an even number of loops ends back at its start.
+                return this.loopType == LoopType.Yoyo && this.loops % 2 == 0 ? 0f : this.duration;
+            }
             var loop = (int)(time / this.duration);
             if (this.loops > 0 && loop >= this.loops)
             {
@@ -294,7 +299,7 @@ namespace DG.Tweening
         /// </summary>
         internal override void Apply(float localTime)
         {
-            if (this.duration > 0f)
+            if (this.duration > 0f && localTime < this.duration)
             {
                 localTime = this.Eased(localTime / this.duration) * this.duration;
             }
@@ -303,7 +308,8 @@ namespace DG.Tweening
             for (var n = 0; n < this.children.Count; n++)
             {
                 var child = this.children[forward ? n : this.children.Count - 1 - n];
-                var time = Mathf.Clamp(localTime - child.position, 0f, child.FullDuration);
+                // At the sequence's end every child is at its own end, whatever the rounding.
+                var time = localTime >= this.duration ? child.FullDuration : Mathf.Clamp(localTime - child.position, 0f, child.FullDuration);
                 if ((child.started || localTime >= child.position) && !(child.started && time == child.elapsed))
                 {
                     child.Goto(time);
@@ -355,7 +361,8 @@ namespace DG.Tweening.Core
             }
         }
 
+        /// <summary>At its end the target gets the end value itself, as DOTween leaves it.</summary>
         internal override void Apply(float localTime) =>
-            this.setter(this.lerp(this.startValue, this.endValue, this.Eased(this.duration > 0f ? localTime / this.duration : 1f)));
+            this.setter(localTime >= this.duration ? this.endValue : this.lerp(this.startValue, this.endValue, this.Eased(localTime / this.duration)));
     }
 }
