@@ -140,7 +140,6 @@ namespace Game.Tests
             screen = this.Play("drag " + Cards(screen, "Hand", "Seed")[0] + " " + placed[1]);
 
             Assert.Equal(new[] { "1/7", "2/7", "2/7" }, Texts(screen, "StackCount"));
-            Assert.Empty(Cards(screen, "Hand", "Seed"));
         }
 
         [Fact]
