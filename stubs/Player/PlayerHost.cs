@@ -287,7 +287,7 @@ namespace StandIn.Player
         private static Vector2 FreeBoardPoint(GameObject board, GameObject card)
         {
             var area = ScreenRect(board.transform as RectTransform);
-            var size = ((RectTransform)card.transform).rect.size;
+            var size = (card.transform as RectTransform).rect.size;
             var step = size + new Vector2(20f, 20f);
             var covered = board.GetComponentsInChildren<RectTransform>().Where(r => r.gameObject != board).Select(ScreenRect).ToList();
             var columns = (int)(area.width / step.x);
@@ -310,13 +310,7 @@ namespace StandIn.Player
 
         private static Vector2 Centre(GameObject target)
         {
-            if (target.transform is RectTransform rect)
-            {
-                var corners = new Vector3[4];
-                rect.GetWorldCorners(corners);
-                return (corners[0] + corners[2]) / 2f;
-            }
-            return target.transform.position;
+            return target.transform is RectTransform rect ? ScreenRect(rect).center : (Vector2)target.transform.position;
         }
 
         private static bool TryNumber(string text, out float value) => float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
