@@ -60,6 +60,11 @@ namespace Game.Tests
             Assert.Equal("Farmer J", nextLaunch.GetUsername());
             Assert.Equal(userId, nextLaunch.GetUserId());
             Assert.Equal(firstUsed, nextLaunch.GetFirstUsedAtUnix());
+
+            // Released and initialised again, the same controller reads the saved profile back.
+            nextLaunch.OnRelease();
+            nextLaunch.OnInit();
+            Assert.Equal(userId, nextLaunch.GetUserId());
         }
 
         // C3
@@ -129,6 +134,14 @@ namespace Game.Tests
 
             Assert.Equal("level_02", nextLaunch.GetHighestUnlockedLevelId());
             Assert.False(nextLaunch.IsLevelUnlocked("level_03"));
+
+            // A reset unlocks the first level again, and that unlock is saved with its record.
+            nextLaunch.ResetAllUnlockedLevels();
+            new UserMasterDataController().OnInit();
+            var afterReset = new UserLevelUnlockedController();
+            afterReset.OnInit();
+            Assert.Equal("level_01", afterReset.GetHighestUnlockedLevelId());
+            Assert.False(afterReset.IsLevelUnlocked("level_02"));
         }
 
         // C6
@@ -137,8 +150,20 @@ namespace Game.Tests
         {
             var (wallet, shop, owned) = OpenShop();
             wallet.Set("coin", 80);
+            bool purchasedWhenRaised = false;
+            var binding = new EventBinding<OnUserShopPackagePurchasedEvent>(_ => purchasedWhenRaised = owned.IsPackagePurchased("pack_gems"));
+            EventBus<OnUserShopPackagePurchasedEvent>.Register(binding);
+            try
+            {
+                BuyWithFirstPrice(shop, "pack_gems");
+            }
+            finally
+            {
+                EventBus<OnUserShopPackagePurchasedEvent>.Deregister(binding);
+            }
 
-            BuyWithFirstPrice(shop, "pack_gems");
+            // Listeners of the purchase already see the package as bought.
+            Assert.True(purchasedWhenRaised);
 
             Assert.Equal(0, Balance(wallet, "coin"));
             Assert.Equal(15, Balance(wallet, "gem"));

@@ -366,8 +366,8 @@ namespace JalleVik.CoreSystems.MasterDatabase
             UserShopPackageDataStoreGateway.ClearDataStore(this);
             UserLevelStatusDataStoreGateway.ClearDataStore(this);
 
-            // After this call the service has no storage handle, so OnInit cannot be called again
-            // on this instance.
+            // The service drops its storage handle and opens a new one if OnInit runs again on
+            // this instance.
             this.masterDataService.OnRelease();
 
             this.masterData = new UserMasterData();

@@ -14,6 +14,12 @@ namespace JalleVik.CoreSystems.MasterDatabase
     {
         private ILocalDataService dataService;
 
+        /// <summary>
+        /// The storage handle, opened again on first use after OnRelease, so a released controller
+        /// can be initialised again.
+        /// </summary>
+        private ILocalDataService DataService => this.dataService ??= LocalDataServiceFactory.CreateDefault();
+
         public UserMasterDataService()
         {
             this.dataService = LocalDataServiceFactory.CreateDefault();
@@ -24,7 +30,7 @@ namespace JalleVik.CoreSystems.MasterDatabase
         /// </summary>
         public void DeleteAll()
         {
-            this.dataService.DeleteDataAll<UserMasterData>();
+            this.DataService.DeleteDataAll<UserMasterData>();
         }
 
         /// <summary>
@@ -67,7 +73,7 @@ namespace JalleVik.CoreSystems.MasterDatabase
         {
             // A missing record, or list fields missing from stored data, become empty lists, so
             // callers never get null lists.
-            var loadedData = this.dataService.LoadData<UserMasterData>() ?? new UserMasterData();
+            var loadedData = this.DataService.LoadData<UserMasterData>() ?? new UserMasterData();
 
             if (loadedData.UserCurrencies == null)
             {
@@ -120,7 +126,7 @@ namespace JalleVik.CoreSystems.MasterDatabase
         public void SaveMasterData(UserMasterData masterData)
         {
             // Every save overwrites the stored record.
-            this.dataService.SaveData(masterData, overwrite: true);
+            this.DataService.SaveData(masterData, overwrite: true);
         }
 
         public void SaveUserCurrencies(List<UserCurrencyDTO> userCurrencies)
@@ -162,7 +168,7 @@ namespace JalleVik.CoreSystems.MasterDatabase
 
         public void OnRelease()
         {
-            // After release, any further call fails because there is no data service.
+            // The handle is dropped; the next call opens a new one.
             dataService = null;
         }
 

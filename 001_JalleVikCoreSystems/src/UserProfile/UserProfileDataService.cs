@@ -6,6 +6,12 @@ namespace JalleVik.CoreSystems.UserProfile
     {
         private ILocalDataService dataService;
 
+        /// <summary>
+        /// The storage handle, opened again on first use after OnRelease, so a released controller
+        /// can be initialised again.
+        /// </summary>
+        private ILocalDataService DataService => this.dataService ??= LocalDataServiceFactory.CreateDefault();
+
         public UserProfileDataService()
         {
             this.dataService = LocalDataServiceFactory.CreateDefault();
@@ -13,14 +19,14 @@ namespace JalleVik.CoreSystems.UserProfile
 
         public void DeleteAll()
         {
-            this.dataService.DeleteDataAll<UserProfileData>();
+            this.DataService.DeleteDataAll<UserProfileData>();
         }
 
         public UserProfileData LoadUserProfileData()
         {
             // No stored profile gives a new object with default name and no id; the controller
             // fills in the id.
-            var loadedData = this.dataService.LoadData<UserProfileData>() ?? new UserProfileData();
+            var loadedData = this.DataService.LoadData<UserProfileData>() ?? new UserProfileData();
 
             return loadedData;
         }
@@ -28,7 +34,7 @@ namespace JalleVik.CoreSystems.UserProfile
         public void SaveUserProfileData(UserProfileData userProfileData)
         {
             // Each save replaces the whole stored profile.
-            this.dataService.SaveData(userProfileData, overwrite: true);
+            this.DataService.SaveData(userProfileData, overwrite: true);
         }
 
         public void OnRelease()
