@@ -44,10 +44,16 @@ namespace JalleVik.CoreSystems.Currency
             // Removing before adding stops the handler from being attached twice.
             currencyDataConfigs.OnInitCompleted -= UpdateCurrencyDataDictionary;
             currencyDataConfigs.OnInitCompleted += UpdateCurrencyDataDictionary;
-            await currencyDataConfigs.LoadAsync();
-            // IsInited is set by the completion callback, not here, so it stays false if the load
-            // never reports completion.
-            IsIniting = false;
+            try
+            {
+                await currencyDataConfigs.LoadAsync();
+            }
+            finally
+            {
+                // IsInited is set by the completion callback, not here, so it stays false if the
+                // load never reports completion.
+                IsIniting = false;
+            }
         }
         void UpdateCurrencyDataDictionary()
         {

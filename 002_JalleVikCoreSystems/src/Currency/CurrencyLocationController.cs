@@ -38,8 +38,14 @@ namespace JalleVik.CoreSystems.Currency
             // Removing before adding stops the handler from being attached twice.
             currencyLocationDataConfigs.OnInitCompleted -= UpdateCurrencyLocationDataDictionary;
             currencyLocationDataConfigs.OnInitCompleted += UpdateCurrencyLocationDataDictionary;
-            await currencyLocationDataConfigs.LoadAsync();
-            IsIniting = false;
+            try
+            {
+                await currencyLocationDataConfigs.LoadAsync();
+            }
+            finally
+            {
+                IsIniting = false;
+            }
         }
         void UpdateCurrencyLocationDataDictionary()
         {

@@ -67,6 +67,7 @@ namespace JalleVik.CoreSystems.GameLevels
         private bool useAddressables;
         private System.Collections.Generic.Dictionary<string, GameLevelData> gameLevelDTOes = new();
         private GameLevelData gameLevelChosen;
+        private readonly List<AsyncOperationHandle<GameObject>> levelPrefabHandles = new();
 
         #endregion
 
@@ -88,11 +89,16 @@ namespace JalleVik.CoreSystems.GameLevels
             {          
                 loader = new AddressablesDataLoader<GameLevelSO>(new AddressableSOServiceGeneric<GameLevelSO>(ADDRESSABLE_SO_LABEL));
             }
-            gameLevelSOs = await loader.LoadAsync();
+            try
+            {
+                gameLevelSOs = await loader.LoadAsync();
 
-            UpdateGameLevelDataDictionary(gameLevelSOs);
-
-            IsIniting = false;
+                UpdateGameLevelDataDictionary(gameLevelSOs);
+            }
+            finally
+            {
+                IsIniting = false;
+            }
         }
         private void UpdateGameLevelDataDictionary(IList<GameLevelSO> gameLevelSOs)
         {
@@ -137,7 +143,10 @@ namespace JalleVik.CoreSystems.GameLevels
                 if (!string.IsNullOrEmpty(addressableKey)
                     && !gameLevelData.CachedLevelKeyLoaded.Contains(addressableKey))
                 {
-                    Addressables.LoadAssetAsync<GameObject>(addressableKey).Completed += handle =>
+                    // The handle is kept so Release can free the prefab.
+                    var loadHandle = Addressables.LoadAssetAsync<GameObject>(addressableKey);
+                    levelPrefabHandles.Add(loadHandle);
+                    loadHandle.Completed += handle =>
                     {
                         if (handle.Status == AsyncOperationStatus.Succeeded)
                         {
@@ -241,6 +250,12 @@ namespace JalleVik.CoreSystems.GameLevels
         {
             EventBus<OnReleaseGameLevelDataControllerEvent>.Raise(new OnReleaseGameLevelDataControllerEvent { });
             gameLevelDTOes.Clear();
+            foreach (var handle in levelPrefabHandles)
+            {
+                if (handle.IsValid())
+                    Addressables.Release(handle);
+            }
+            levelPrefabHandles.Clear();
             OnInitCompleted = null;
             IsInited = false;
         }

@@ -62,9 +62,9 @@ namespace JalleVik.CoreSystems.GameLevels
             }
 
             GameLevelDataController gameLevelDataController = LocatorService.GetInstance<GameLevelDataController>();
-            // The fill-in pass runs only when the counts differ; with equal counts but mismatched
-            // ids, new levels get no locked entry here.
-            if (gameLevelDataController.GetAllGameLevels().Count != userLevelStatusDatas.Count)
+            // The fill-in pass runs when any known level has no entry, also when stale saved ids
+            // keep the counts equal.
+            if (gameLevelDataController.GetAllGameLevels().Any(gameLevel => !userLevelStatusDatas.ContainsKey(gameLevel.GameLevelDTO.Value.LevelId)))
             {
                 foreach (var gameLevel in gameLevelDataController.GetAllGameLevels())
                 {
@@ -106,7 +106,7 @@ namespace JalleVik.CoreSystems.GameLevels
         }
 
         /// <summary>
-        /// Returns null when no level is unlocked, because the lookup receives a null id.
+        /// Returns null when no level is unlocked.
         /// </summary>
         public UserLevelStatusData GetHightestUnlockedLevelStatusData()
         {
@@ -117,8 +117,8 @@ namespace JalleVik.CoreSystems.GameLevels
 
         public UserLevelStatusData GetUserLevelStatusData(string levelId)
         {
-            // A null id makes TryGetValue throw rather than return null.
-            if (!userLevelStatusDatas.TryGetValue(levelId, out var userLevelStatus))
+            // A null id, as when no level is unlocked, gives null like an unknown id.
+            if (levelId == null || !userLevelStatusDatas.TryGetValue(levelId, out var userLevelStatus))
             {
                 return null;
             }
@@ -135,8 +135,7 @@ namespace JalleVik.CoreSystems.GameLevels
         }
         public List<UserLevelStatusDTO> GetAllUserLevelStatusDTO()
         {
-            // Builds the persisted list from the DTOs, so levels created through UnlockLevel
-            // without a DTO contribute null entries.
+            // Builds the persisted list from the DTOs; every entry has one, UnlockLevel included.
             return userLevelStatusDatas.Values.Select(statusData => statusData.UserLevelStatusDTO.Value).ToList();
         }
 
@@ -176,8 +175,9 @@ namespace JalleVik.CoreSystems.GameLevels
             UserLevelStatusData statusData = GetUserLevelStatusData(levelId);
             if (statusData == null)
             {
-                // An unknown id gets a bare entry with no DTO; only its observable flag is set.
+                // An unknown id gets a new entry with its own DTO, so the unlock is saved with it.
                 statusData = new UserLevelStatusData();
+                statusData.SetUserLevelStatusDTO(new UserLevelStatusDTO { LevelId = levelId });
             }
             statusData.SetIsUnlocked(true);
             

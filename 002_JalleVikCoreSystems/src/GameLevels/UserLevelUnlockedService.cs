@@ -10,13 +10,20 @@ namespace JalleVik.CoreSystems.GameLevels
     public class UserLevelUnlockedService
     {
         private ILocalDataService dataService;
+
+        /// <summary>
+        /// The storage handle, opened again on first use after OnRelease, so a released controller
+        /// can be initialised again.
+        /// </summary>
+        private ILocalDataService DataService => dataService ??= LocalDataServiceFactory.CreateDefault();
+
         public UserLevelUnlockedService()
         {
             dataService = LocalDataServiceFactory.CreateDefault();
         }
         public void DeleteAll()
         {
-            dataService.DeleteDataAll<UserLevelStatusInventoryDTO>();
+            DataService.DeleteDataAll<UserLevelStatusInventoryDTO>();
         }
         public void DeleteUserLevel(string levelId)
         {
@@ -37,7 +44,7 @@ namespace JalleVik.CoreSystems.GameLevels
         {
             // Missing save data yields an empty inventory, so callers get an empty list instead of
             // null.
-            return dataService.LoadData<UserLevelStatusInventoryDTO>() ?? new UserLevelStatusInventoryDTO();
+            return DataService.LoadData<UserLevelStatusInventoryDTO>() ?? new UserLevelStatusInventoryDTO();
         }
         public List<UserLevelStatusDTO> LoadUserLevelUnlockeds()
         {
@@ -50,7 +57,7 @@ namespace JalleVik.CoreSystems.GameLevels
         public void SaveUserLevelUnlockeds(UserLevelStatusInventoryDTO userLevelUnlockeds)
         {
             // Every save replaces the inventory as a whole.
-            dataService.SaveData(userLevelUnlockeds, true);
+            DataService.SaveData(userLevelUnlockeds, true);
         }
         public void SaveUserLevel(UserLevelStatusDTO userLevelUnlocked)
         {
@@ -67,7 +74,7 @@ namespace JalleVik.CoreSystems.GameLevels
         }
 
         /// <summary>
-        /// After release, any further call throws on the null service.
+        /// Drops the storage handle; the next call opens a new one.
         /// </summary>
         public void OnRelease()
         {

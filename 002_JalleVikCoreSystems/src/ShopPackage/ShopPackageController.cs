@@ -66,8 +66,14 @@ namespace JalleVik.CoreSystems.ShopPackage
             // Removing before adding keeps a single subscription to the completion event.
             shopPackageDataConfigs.OnInitCompleted -= UpdateShopPackageDictionary;
             shopPackageDataConfigs.OnInitCompleted += UpdateShopPackageDictionary;
-            await shopPackageDataConfigs.LoadAsync();
-            IsIniting = false;
+            try
+            {
+                await shopPackageDataConfigs.LoadAsync();
+            }
+            finally
+            {
+                IsIniting = false;
+            }
         }
 
         #region Config

@@ -180,9 +180,9 @@ namespace JalleVik.CoreSystems.ShopPackage
         {
             if(userShopPackageDatas.TryGetValue(packageID, out var data))
             {
-                EventBus<OnUserShopPackagePurchasedEvent>.Raise(new OnUserShopPackagePurchasedEvent(packageID));
                 data.SetIsPurchased(true);
                 Save(data);
+                EventBus<OnUserShopPackagePurchasedEvent>.Raise(new OnUserShopPackagePurchasedEvent(packageID));
             }
         }
         #endregion

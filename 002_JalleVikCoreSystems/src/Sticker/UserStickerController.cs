@@ -220,6 +220,11 @@ namespace JalleVik.CoreSystems.Sticker
             }
 
             data.SetIsOwned(isOwned);
+            // An unowned sticker cannot stay equipped.
+            if (!isOwned)
+            {
+                data.SetIsEquipped(false);
+            }
             Save(data);
             EventBus<OnUserStickerOwnedChangedEvent>.Raise(new OnUserStickerOwnedChangedEvent(stickerId, isOwned));
         }
