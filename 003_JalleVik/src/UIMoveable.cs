@@ -62,7 +62,8 @@ public class UIMoveable : MonoBehaviour, IPointerDownHandler, IDragHandler, IPoi
         }
         else if (showPosition == EShowPosition.CenterScreen)
         {
-            targetPosition = Vector2.up * yValue + Vector2.right * ((Screen.width / 2) - xValue);
+            // Centred across the screen; only the y offset applies.
+            targetPosition = Vector2.up * yValue;
             rectTransform.anchoredPosition = targetPosition + offsetStart;
             StartCoroutine(MoveCoroutine(rectTransform.anchoredPosition, targetPosition, moveDuration));
         }

@@ -5,6 +5,7 @@ using Cysharp.Threading.Tasks;
 using JalleVik.Core.UISystem;
 using JalleVik.CoreSystems.Currency;
 using JalleVik.CoreSystems.Database.Services;
+using JalleVik.CoreSystems.Database.Services.ResourceSOService;
 using JalleVik.CoreSystems.GameLevels;
 using JalleVik.CoreSystems.MasterDatabase;
 using JalleVik.CoreSystems.ShopPackage;
@@ -77,6 +78,8 @@ namespace Game.Tests
             Assert.Equal(new[] { "coin", "gem" }, currencies.GetAllCurrencyIds().OrderBy(id => id));
             Assert.Equal(5, currencies.GetCurrencyById("gem").CurrencyDTO.Value.InitialValue);
             Assert.Equal("1_gem", currencies.GetSprite("gem").name);
+            // A loader with no folder takes the asset's whole path.
+            Assert.NotNull(new ResourceSOServiceGeneric<CurrencySO>().LoadOneSOResource("SODatas/Currencies/SO_Gem"));
 
             var locations = new CurrencyLocationController();
             LocatorService.SetInstance(locations);
@@ -241,6 +244,12 @@ namespace Game.Tests
             files.SaveData(new SaveSlot { Name = "secret", Coins = 4 }, isEncrypt: true, overwrite: true);
             string raw = File.ReadAllText(Path.Combine(Application.persistentDataPath, nameof(SaveSlot) + ".json"));
             AssertEncryptedReadsBack(raw, LocalDataServiceFactory.CreateFile());
+
+            // A subscriber of the initialized event can already save.
+            var service = new FileDataService();
+            service.OnInitialized += () => service.SaveData(new SaveSlot { Name = "at init" }, overwrite: true);
+            service.Init();
+            Assert.Equal("at init", service.LoadData<SaveSlot>().Name);
         }
 
         // T2

@@ -53,6 +53,22 @@ namespace Game.Tests
             Assert.False(SceneManager.GetSceneByName("ToolkitLevel").isLoaded);
             Assert.False(SceneManager.GetSceneByName("ToolkitUI").isLoaded);
             Assert.Equal("InitGameScene", SceneManager.GetActiveScene().name);
+
+            // The synchronous load skips a scene already open and makes the active scene active
+            // once its scenes have loaded.
+            SceneManager.LoadScene("ToolkitUI", LoadSceneMode.Additive);
+            EngineLoop.Tick();
+            manager.LoadSceneGroup(group);
+            EngineLoop.Tick();
+            EngineLoop.Tick();
+            Assert.Equal(3, SceneManager.sceneCount);
+            Assert.Equal("ToolkitLevel", SceneManager.GetActiveScene().name);
+
+            // A group saved as JSON loads back into a new asset.
+            var copy = ScriptableObject.CreateInstance<SceneGroupSO>();
+            copy.LoadFromJson(Resources.Load<SceneGroupSO>("SODatas/SceneGroups/SO_ToolkitGroup").GetJson());
+            Assert.Equal("TOOLKIT", copy.SceneGroup.GroupName);
+            Assert.Equal(2, copy.SceneGroup.Scenes.Count);
         }
 
         // T4
@@ -87,6 +103,12 @@ namespace Game.Tests
             Assert.Equal(0.4f, nextLaunch.VolumeMusic);
             Assert.False(nextLaunch.IsSFXOn);
             Assert.True(nextLaunch.IsMusicOn);
+
+            // A loop started while effects are off is heard once they are on again.
+            var loop = audio.PlaySFXHandle((long)SoundName.SOUND_EFFECT_CLICK_BUTTON, AudioPlayOptions.Looping());
+            audio.SetOnSound(true);
+            Assert.All(PlayingSfx(audio), source => Assert.False(source.mute));
+            loop.Stop();
         }
 
         [Fact]
@@ -130,6 +152,15 @@ namespace Game.Tests
             AssertNear(new Vector3(2f, -1f, -10f), camera.transform.position);
 
             manager.Shake(CameraShakeSettings.Medium(0.5f, 0.3f));
+            EngineLoop.Tick();
+            Assert.True(Vector3.Distance(new Vector3(2f, -1f, -10f), camera.transform.position) > 1e-3f);
+            EngineLoop.RunFor(0.4f);
+            AssertNear(new Vector3(2f, -1f, -10f), camera.transform.position);
+
+            // With no target the shake still moves the camera, and it comes back to rest.
+            manager.StopFollow();
+            manager.Shake(CameraShakeSettings.Medium(0.5f, 0.3f));
+            EngineLoop.Tick();
             EngineLoop.Tick();
             Assert.True(Vector3.Distance(new Vector3(2f, -1f, -10f), camera.transform.position) > 1e-3f);
             EngineLoop.RunFor(0.4f);

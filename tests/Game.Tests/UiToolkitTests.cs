@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using DG.Tweening;
+using JalleVik.Core.UISystem.Animations.Dotween.Images;
 using JalleVik.Core.UISystem.UIAttribute.UILoadMethodAttribute;
 using JalleVik.Core.UISystem.UIAttribute.UILoadOnStartupAttribute;
 using JalleVik.Core.UISystem.UIAttribute.UILoadResourcePathAttribute;
@@ -17,6 +19,9 @@ namespace Game.Tests
     /// <summary>The view of the test screens: popup sequences stamp it in and out.</summary>
     public class UiTestScreen : UIBase
     {
+        public int EndHidingCount;
+
+        public override void OnEndHiding() => this.EndHidingCount++;
     }
 
     [UILoadOnStartup(false)]
@@ -43,12 +48,22 @@ namespace Game.Tests
     {
     }
 
+    /// <summary>A registered screen whose prefab is missing from Resources.</summary>
+    [UILoadOnStartup(false)]
+    [UIMappingIdentifier(UiToolkitTests.ScreenMissing)]
+    [UILoadResourcePath("UiTests/Missing")]
+    [UILoadMethod(UILoadMethod.RESOURCES)]
+    public class UiTestScreenMissingHandler : UIBaseHandler
+    {
+    }
+
     /// <summary>Jobs T1 and T8: UIManager's screens and the UI animation components, on the player loop.</summary>
     public class UiToolkitTests : TestWorld
     {
         public const long ScreenA = 901;
         public const long ScreenB = 902;
         public const long ScreenC = 903;
+        public const long ScreenMissing = 904;
 
         [Fact]
         public void UIManager_ShowsScreenFromPrefab_HidesIt_AndGoesBackThroughTheStack()
@@ -63,6 +78,8 @@ namespace Game.Tests
             Assert.Equal(51, view.GetComponent<Canvas>().sortingOrder);
             Assert.Equal(1f, view.GetComponent<CanvasGroup>().alpha, 3);
             Assert.Equal(1f, view.transform.localScale.x, 3);
+            // A first show ends no hide.
+            Assert.Equal(0, view.GetComponent<UiTestScreen>().EndHidingCount);
 
             manager.ShowWithBackKey(ScreenB);
             RunUntil(() => manager.IsHiddenUI(ScreenA) && manager.IsShowedUI(ScreenB));
@@ -94,6 +111,15 @@ namespace Game.Tests
 
             Assert.Equal(Color.red, widgets.Find("Icon").GetComponent<Image>().color);
             Assert.Equal(new Vector2(0f, -300f), moveable.anchoredPosition);
+            // The orbit spirals into its rest spot before the dip and rebound, so it ends there.
+            Assert.Equal(new Vector2(-600f, 300f), ((RectTransform)widgets.Find("Orbit")).anchoredPosition);
+            Assert.Equal(new Vector2(0f, 50f), ((RectTransform)widgets.Find("Centred")).anchoredPosition);
+
+            // Playing an endless loop again leaves one tween on its image.
+            var loop = widgets.Find("Loop").GetComponent<TweenImageColor>();
+            loop.Play();
+            loop.Play();
+            Assert.Equal(1, DOTween.Kill(widgets.Find("Loop").GetComponent<Image>()));
             Assert.InRange(widgets.Find("Pulse").GetComponent<SpriteRenderer>().color.r, 0.2f, 0.5f);
             Assert.InRange(widgets.Find("Background").localPosition.x, -2f, -0.1f);
 
@@ -148,6 +174,11 @@ namespace Game.Tests
             manager.Show(ScreenC);
             manager.Hide(ScreenB);
             Assert.Equal(new[] { ScreenC, ScreenA }, manager.StackHandler.Select(handler => handler.GetMappingIdentifier()));
+
+            // A screen whose prefab is missing is not shown and not stacked.
+            manager.Show(ScreenMissing);
+            Assert.False(manager.IsHandlerLoaded(ScreenMissing));
+            Assert.Equal(2, manager.StackHandler.Count);
         }
 
         /// <summary>Clicks the topmost UI object under a screen point, as the Player does.</summary>

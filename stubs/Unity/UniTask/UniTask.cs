@@ -173,6 +173,13 @@ namespace Cysharp.Threading.Tasks
         {
             task.AsTask().ContinueWith(t => EngineLoop.Post(() => Debug.LogException(t.Exception.InnerException ?? t.Exception)), TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously);
         }
+
+        /// <summary>Runs the action on the player loop once the task has ended.</summary>
+        public static async UniTask ContinueWith(this UniTask task, Action continuationFunction)
+        {
+            await task;
+            continuationFunction();
+        }
     }
 
     /// <summary>A task that the caller completes.</summary>

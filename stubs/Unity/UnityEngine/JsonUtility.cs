@@ -46,8 +46,19 @@ namespace UnityEngine
         public static string ToJson(object obj, bool prettyPrint) =>
             obj == null ? string.Empty : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
 
-        public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, Settings);
+        /// <summary>Like Unity, refuses to create a new MonoBehaviour or ScriptableObject.</summary>
+        public static T FromJson<T>(string json)
+        {
+            if (typeof(Object).IsAssignableFrom(typeof(T)))
+            {
+                throw new ArgumentException($"Cannot deserialize JSON to new instances of type '{typeof(T).Name}.'");
+            }
+            return JsonConvert.DeserializeObject<T>(json, Settings);
+        }
 
         public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, Settings);
+
+        /// <summary>Writes the JSON's fields into an existing object, ScriptableObjects included.</summary>
+        public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
     }
 }

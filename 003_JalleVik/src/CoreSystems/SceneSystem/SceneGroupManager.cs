@@ -216,20 +216,26 @@ namespace JalleVik.CoreSystems.SceneSystem
                 return;
             }
 
+            // As in the async load, scenes already open are skipped unless reloadDupScenes is set.
+            var loadedScenes = new List<string>();
+            AddLoadedScenesToList(loadedScenes);
+
             foreach (var sceneData in sceneGroup.Scenes)
             {
-                // Note that this checks the group-name dictionary, not the loaded scenes.
-                if (reloadDupScenes || !sceneGroupData.ContainsKey(sceneData.SceneName))
+                if (reloadDupScenes || !loadedScenes.Contains(sceneData.SceneName))
                 {
-                    // This is a synchronous load. The scene becomes valid only at the end of the
-                    // frame, so the active-scene switch in OnSignalSceneGroupLoaded may find it
-                    // not yet loaded.
+                    // This is a synchronous load. The scene is loaded only at the end of the
+                    // frame, so the loaded signal below waits for it.
                     SceneManager.LoadScene(sceneData.SceneName, LoadSceneMode.Additive);
                 }
             }
 
             currentSceneGroup = sceneGroup;
-            OnSignalSceneGroupLoaded(onLoadedCompleted);
+            // The signal makes the group's active scene active, so it waits until that scene,
+            // if it is being loaded at all, has loaded.
+            var activeSceneName = sceneGroup.GetSceneNameByType(SceneGroupType.ActiveScene);
+            UniTask.WaitUntil(() => !SceneManager.GetSceneByName(activeSceneName).IsValid() || SceneManager.GetSceneByName(activeSceneName).isLoaded)
+                .ContinueWith(() => OnSignalSceneGroupLoaded(onLoadedCompleted)).Forget();
         }
 
         private async UniTask LoadSceneAsync(string sceneName, IProgress<float> progress,
@@ -293,8 +299,8 @@ namespace JalleVik.CoreSystems.SceneSystem
                 {
                     var operation = SceneManager.LoadSceneAsync(sceneData.SceneName, LoadSceneMode.Additive);
                     asyncOperationGroup.Operations.Add(operation);
-                    // This fires when the load is started, not when it finishes.
-                    OnSceneLoaded?.Invoke(sceneData.SceneName);
+                    // This fires when the load finishes, not when it is started.
+                    operation.completed += _ => OnSceneLoaded?.Invoke(sceneData.SceneName);
                 }
             }
         }
@@ -322,9 +328,9 @@ namespace JalleVik.CoreSystems.SceneSystem
             System.Threading.CancellationToken cancellationToken = default)
         {
             var sceneGroupPriority = currentSceneGroup;
-            await UnLoadGroupSceneRecent();
-            // The given cancellationToken is not passed on, so this reload cannot be cancelled.
-            await LoadSceneGroupAsync(sceneGroupPriority, progress, true, default, default);
+            // The given cancellationToken is passed on to both the unload and the load.
+            await UnLoadGroupSceneRecent(cancellationToken);
+            await LoadSceneGroupAsync(sceneGroupPriority, progress, true, default, cancellationToken);
         }
 
         public SceneGroupData GetRandomSceneGroupData()

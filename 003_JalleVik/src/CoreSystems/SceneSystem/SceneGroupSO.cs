@@ -20,9 +20,9 @@ namespace JalleVik.CoreSystems.SceneSystem
 
         public void LoadFromJson(string json)
         {
-            // JsonUtility cannot create a ScriptableObject with FromJson.
-            var data = JsonUtility.FromJson<SceneGroupSO>(json);
-            sceneGroup = data.sceneGroup;
+            // JsonUtility cannot create a ScriptableObject with FromJson, so the stored fields are
+            // written into this one.
+            JsonUtility.FromJsonOverwrite(json, this);
         }
     }
 }

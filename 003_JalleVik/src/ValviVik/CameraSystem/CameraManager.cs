@@ -37,6 +37,11 @@ namespace JalleVik.ValviVik.CameraSystem
         /// </summary>
         private Vector3 basePosition;
         private Vector3 shakeOffset;
+        /// <summary>
+        /// The shake offset last written to the camera, which its position still holds after the
+        /// shake routine has moved on to the next offset.
+        /// </summary>
+        private Vector3 appliedShakeOffset;
         private Coroutine shakeCoroutine;
         private Coroutine zoomCoroutine;
 
@@ -175,6 +180,7 @@ namespace JalleVik.ValviVik.CameraSystem
             // the final transform.
             UpdateBasePosition();
             targetCamera.transform.position = basePosition + shakeOffset;
+            appliedShakeOffset = shakeOffset;
         }
 
         public void SetCamera(Camera camera) => targetCamera = camera;
@@ -205,6 +211,7 @@ namespace JalleVik.ValviVik.CameraSystem
 
             basePosition = GetDesiredFollowPosition();
             targetCamera.transform.position = basePosition + shakeOffset;
+            appliedShakeOffset = shakeOffset;
             followVelocity = Vector3.zero;
         }
 
@@ -216,7 +223,10 @@ namespace JalleVik.ValviVik.CameraSystem
             followVelocity = Vector3.zero;
 
             if (targetCamera != null)
+            {
                 targetCamera.transform.position = basePosition + shakeOffset;
+                appliedShakeOffset = shakeOffset;
+            }
         }
 
         public void SetBounds(CameraBounds2D cameraBounds)
@@ -281,8 +291,8 @@ namespace JalleVik.ValviVik.CameraSystem
             if (followTarget == null)
             {
                 // Without a target, the camera stays wherever it is, only pulled inside bounds.
-                // Shake is removed first so it is not clamped into the base.
-                basePosition = bounds.Clamp(targetCamera.transform.position - shakeOffset);
+                // The shake it holds is removed first so it is not clamped into the base.
+                basePosition = bounds.Clamp(targetCamera.transform.position - appliedShakeOffset);
                 return;
             }
 
@@ -296,7 +306,7 @@ namespace JalleVik.ValviVik.CameraSystem
             }
 
             basePosition = Vector3.SmoothDamp(
-                targetCamera.transform.position - shakeOffset,
+                targetCamera.transform.position - appliedShakeOffset,
                 desired,
                 ref followVelocity,
                 followSettings.SmoothTime);
@@ -307,7 +317,7 @@ namespace JalleVik.ValviVik.CameraSystem
             // When the camera is missing, the stored basePosition stands in as the current
             // position for the axes that are not followed.
             Vector3 current = targetCamera != null
-                ? targetCamera.transform.position - shakeOffset
+                ? targetCamera.transform.position - appliedShakeOffset
                 : basePosition;
 
             Vector3 desired = followTarget.position + followSettings.Offset;

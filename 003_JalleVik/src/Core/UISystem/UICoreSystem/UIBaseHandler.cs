@@ -220,7 +220,6 @@ namespace JalleVik.Core.UISystem.UICoreSystem
                 // When interrupting a hide, the end-of-hiding event is raised first so listeners
                 // always see begin and end in pairs. Incrementing the version invalidates the
                 // pending hide callback.
-                case UIStatus.READY:
                 case UIStatus.HIDING:
                     UIStatus = UIStatus.SHOWING;
                     transitionVersion++;
@@ -228,6 +227,8 @@ namespace JalleVik.Core.UISystem.UICoreSystem
                     OnBeginShowing?.Invoke();
                     runAnimation?.Invoke();
                     break;
+                // A screen never shown yet has no hide to end.
+                case UIStatus.READY:
                 case UIStatus.HIDDEN:
                     UIStatus = UIStatus.SHOWING;
                     transitionVersion++;
@@ -266,7 +267,6 @@ namespace JalleVik.Core.UISystem.UICoreSystem
                     break;
                 // Interrupting a show raises the end-of-showing event first to keep begin and end
                 // paired.
-                case UIStatus.READY:
                 case UIStatus.SHOWING:
                     UIStatus = UIStatus.HIDING;
                     transitionVersion++;
@@ -274,6 +274,8 @@ namespace JalleVik.Core.UISystem.UICoreSystem
                     OnBeginHidding?.Invoke();
                     runAnimation?.Invoke();
                     break;
+                // A screen never shown yet has no show to end.
+                case UIStatus.READY:
                 case UIStatus.SHOWED:
                     UIStatus = UIStatus.HIDING;
                     transitionVersion++;

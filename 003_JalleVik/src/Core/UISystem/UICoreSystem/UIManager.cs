@@ -98,10 +98,10 @@ namespace JalleVik.Core.UISystem.UICoreSystem
             CreateUILayerRoot();
             OnInit();
 
-            // Subscribers fire before IsInitialized turns true, so a handler of this event still
-            // reads false.
-            OnInitialized?.Invoke();
+            // IsInitialized turns true before subscribers fire, so a handler of this event reads
+            // true.
             IsInitialized = true;
+            OnInitialized?.Invoke();
         }
         
         private void CreateUILayerRoot()
@@ -178,7 +178,7 @@ namespace JalleVik.Core.UISystem.UICoreSystem
                         // the first Show instead.
                         if (loadOnStartupAttribute.IsLoadOnStartup && !UIHandlerClones.ContainsKey(mappingConfig.MappingIdentifier))
                         {
-                            LoadGUIBaseHandler(type, loadMethodConfig.LoadMethod, (instance) =>
+                            LoadGUIBaseHandler(type, mappingConfig.MappingIdentifier, loadMethodConfig.LoadMethod, (instance) =>
                             {
                                 InstantiateUIHandler(instance, mappingConfig.MappingIdentifier);
                             });
@@ -213,7 +213,7 @@ namespace JalleVik.Core.UISystem.UICoreSystem
             clone.SetUICamera(Camera.main);
         }
 
-        private UIBaseHandler LoadGUIBaseHandler(Type type, UILoadMethod loadMethod, Action<GameObject> actionOnCompleted = null)
+        private UIBaseHandler LoadGUIBaseHandler(Type type, long mappingIdentifier, UILoadMethod loadMethod, Action<GameObject> actionOnCompleted = null)
         {
             // All loaders return null; the handler only becomes available through the callback,
             // which for ADDRESSABLE runs later.
@@ -221,7 +221,8 @@ namespace JalleVik.Core.UISystem.UICoreSystem
             {
                 UILoadMethod.ADDRESSABLE => LoadGUIBaseHandlerAddressable(type.Name, actionOnCompleted),
                 UILoadMethod.RESOURCES => LoadGUIBaseHandlerResource(GetResourcePathHandler(type), actionOnCompleted),
-                UILoadMethod.REFERENCE => LoadGUIBaseHandlerReference(GetMappingIdentifier(type), actionOnCompleted),
+                // The requested identifier is used as is, since an unregistered one has no type.
+                UILoadMethod.REFERENCE => LoadGUIBaseHandlerReference(mappingIdentifier, actionOnCompleted),
                 _ => null
             };
         }
@@ -504,17 +505,23 @@ namespace JalleVik.Core.UISystem.UICoreSystem
             var type = GetTypeHandler(mappingIdentifier);
             var loadMethod = GetLoadMethodHandler(mappingIdentifier);
             
-            LoadGUIBaseHandler(type, loadMethod,instance =>
+            LoadGUIBaseHandler(type, mappingIdentifier, loadMethod,instance =>
             {
                 InstantiateUIHandler(instance, mappingIdentifier);
                 // Looked up again because InstantiateUIHandler may have refused the prefab, in
-                // which case this lookup is null.
+                // which case this lookup is null and HandleShow does nothing.
                 HandleShow(GetHandler<UIBaseHandler>(mappingIdentifier), useBackKey, viewData, parameters);
             });
         }
         
         private void HandleShow(UIBaseHandler handler, bool useBackKey, ViewData viewData = null, params object[] parameters)
         {
+            // A refused or missing prefab leaves no handler, so there is nothing to show.
+            if (handler == null)
+            {
+                return;
+            }
+
             var mappingIdentifier = handler.GetMappingIdentifier();
             
             // A screen already shown or showing is not shown twice and not pushed again onto the
@@ -535,10 +542,9 @@ namespace JalleVik.Core.UISystem.UICoreSystem
             {
                 handler.Show(viewData);
             }
-            
-            // A params overload receives an empty array, not null, so this branch runs even when
-            // ViewData was passed elsewhere.
-            if (parameters != null)
+            // A params overload receives an empty array, not null, so parameters are used only
+            // when no ViewData was passed.
+            else if (parameters != null)
             {
                 handler.Show(parameters);
             }

@@ -31,8 +31,9 @@ namespace JalleVik.CoreSystems.Database.Services
             encryptor = new HashingEncrypt();
             serializer = new JsonSerializer(encryptor);
 
-            OnInitialized?.Invoke();
+            // Set before the event, so a subscriber can already save and load in its handler.
             IsInitialized = true;
+            OnInitialized?.Invoke();
         }
 
         #region Delete

@@ -612,6 +612,15 @@ namespace JalleVik.Framework.Core.AudioSystem
                 // volume set earlier is not kept here.
                 audioSourcePool.SetAllVolume(CalculateSFXVolume(1));
             }
+
+            // Playing effects, looping ones among them, follow the SFX switch and mute as well.
+            foreach (var source in handleSources.Values)
+            {
+                if (source != null)
+                {
+                    source.mute = !audioSettingsRuntimeData.IsSFXOn || audioSettingsRuntimeData.IsMute;
+                }
+            }
         }
 
         private float CalculateMusicVolume()

@@ -18,8 +18,8 @@ namespace JalleVik.CoreSystems.Database.Services.AddressableSOService
         protected readonly string LABEL_OR_KEY;
 
         /// <summary>
-        /// Reused only while _isLoaded is set and the handle is still valid. ReleaseAll clears
-        /// both.
+        /// Reused while the handle is still valid, also by a call made while it is loading.
+        /// ReleaseAll releases it and clears _isLoaded.
         /// </summary>
         protected AsyncOperationHandle<IList<T>> _loadAllHandle;
         protected bool _isLoaded;
@@ -35,9 +35,10 @@ namespace JalleVik.CoreSystems.Database.Services.AddressableSOService
         /// </summary>
         public async UniTask<IList<T>> LoadAllAsync()
         {
-            // Repeat calls return the cached list, so the assets load once until ReleaseAll.
-            if (_isLoaded && _loadAllHandle.IsValid())
-                return _loadAllHandle.Result;
+            // Repeat calls await the same handle and return its list, so the assets load once
+            // until ReleaseAll, even when a call comes while the first is still loading.
+            if (_loadAllHandle.IsValid())
+                return await _loadAllHandle.Task;
 
             // The null callback means no per-asset action runs as each asset arrives.
             _loadAllHandle = Addressables.LoadAssetsAsync<T>(LABEL_OR_KEY, null);
@@ -53,8 +54,9 @@ namespace JalleVik.CoreSystems.Database.Services.AddressableSOService
         /// </summary>
         public async UniTask<T> LoadOneAsync(string key)
         {
+            // A handle still loading is awaited, so a second call gets the asset too.
             if (_singleHandles.TryGetValue(key, out var cachedHandle) && cachedHandle.IsValid())
-                return cachedHandle.Result;
+                return await cachedHandle.Task;
 
             var handle = Addressables.LoadAssetAsync<T>(key);
             // Stored before awaiting, so ReleaseAll can reach the handle even while it is still

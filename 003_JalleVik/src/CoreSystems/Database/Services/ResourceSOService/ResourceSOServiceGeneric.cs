@@ -43,10 +43,10 @@ namespace JalleVik.CoreSystems.Database.Services.ResourceSOService
         public IEnumerable<T> LoadSOResourcesAsEnumerable() => Resources.LoadAll<T>(RESOURCE_PATH).AsEnumerable();
 
         /// <summary>
-        /// With path "Configs" and name "Enemy", this loads "Configs/Enemy". It returns null when
-        /// no T exists there.
+        /// With path "Configs" and name "Enemy", this loads "Configs/Enemy"; with an empty path it
+        /// loads "Enemy". It returns null when no T exists there.
         /// </summary>
-        public T LoadOneSOResource(string resourceName) => Resources.Load<T>(RESOURCE_PATH + "/" + resourceName);
+        public T LoadOneSOResource(string resourceName) => Resources.Load<T>(string.IsNullOrEmpty(RESOURCE_PATH) ? resourceName : RESOURCE_PATH + "/" + resourceName);
 
         /// <summary>
         /// Returns null when the folder holds no T. Otherwise it returns whichever asset Unity

@@ -69,7 +69,8 @@ namespace JalleVik.Core.UISystem.Animations.Dotween.Base
         public void Play()
         {
             // With autoKill off the old tweens are completed, which snaps the targets to their end
-            // values before the new build reads or sets them.
+            // values before the new build reads or sets them, and then killed, since completing
+            // stops neither an endless loop nor DOTween keeping the tween.
             if (autoKill)
             {
                 KillSafe();
@@ -77,6 +78,7 @@ namespace JalleVik.Core.UISystem.Animations.Dotween.Base
             else
             {
                 Complete();
+                KillSafe();
             }
 
             // Both builders are called on every play; the subclasses often set start values on
@@ -278,12 +280,12 @@ namespace JalleVik.Core.UISystem.Animations.Dotween.Base
         }
 
         /// <summary>
-        /// Destroying or disabling only pauses, so a tween with autoKill off stays alive until it
-        /// is killed.
+        /// Disabling only pauses, so a later Play or Restart can go on; destroying kills the tweens,
+        /// so none stays in DOTween holding destroyed targets.
         /// </summary>
         protected virtual void OnDestroy()
         {
-            Pause();
+            KillSafe();
         }
 
         protected virtual void OnDisable()

@@ -54,9 +54,9 @@ namespace JalleVik.Core.UISystem.Animations.Dotween.Popups
                 .SetOptions(false)
                 .OnUpdate(() =>
                 {
-                    // t is the progress of the whole sequence, including the fall steps, so the
-                    // spiral reaches its center before the orbit tween ends.
-                    float t = sequence.ElapsedPercentage(true);
+                    // t is the progress of the orbit alone, the first duration of each loop of the
+                    // sequence, so the spiral reaches its center as the orbit tween ends.
+                    float t = Mathf.Clamp01(sequence.Elapsed(false) / duration);
                     float radius = Mathf.Lerp(initialRadius, 0f, t);
                     // rotations counts full turns; 2 sweeps 720 degrees while the radius shrinks
                     // to zero.
