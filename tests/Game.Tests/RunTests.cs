@@ -119,6 +119,16 @@ namespace Game.Tests
             Assert.Equal(5, Cards(screen, "Hand").Count);
             Assert.Equal(new[] { "card_pot" }, Cards(screen, "Board"));
             Assert.Equal(new[] { "1/7" }, Texts(screen, "StackCount"));
+
+            // A lone card left in hand stands upright in the fan.
+            foreach (var card in Level.HandManager.Hand.Skip(1).ToList())
+            {
+                Level.HandManager.TryRemoveFromHand(card);
+            }
+            UIManager.Instance.GetGUI<UIGameplayCards>(UIConfig.GameplayCards.Id).RefreshAll();
+            this.Play("wait 1");
+            var lone = UnityEngine.Object.FindObjectsOfType<UIFarmCard>().Single(view => view.CardInstance == Level.HandManager.Hand[0]);
+            Assert.Equal(0f, lone.transform.localEulerAngles.z, 3);
         }
 
         [Fact]

@@ -133,7 +133,11 @@ namespace JalleVik.ValviVik.VFXSystem
                 if (immediate)
                     ReturnInstance(instance);
                 else
+                {
+                    // As in Stop, a soft stop returns the instance once its particles end.
                     instance.Stop(false);
+                    RestartReturnWhenFinished(instance);
+                }
             }
         }
 

@@ -58,6 +58,9 @@ namespace JalleVik.Module.UISystem.CardReward
 
         private void OnEnable()
         {
+            // References are resolved first, so a button left unassigned in the inspector is wired
+            // on this enable too.
+            ResolveReferences();
             chooseButton?.onClick.AddListener(Choose);
         }
 

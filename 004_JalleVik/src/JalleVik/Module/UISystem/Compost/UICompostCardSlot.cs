@@ -44,8 +44,9 @@ namespace JalleVik.Module.UISystem.Compost
 
         private void OnEnable()
         {
-            // Listener is bound on enable, so a button found later by ResolveReferences is wired
-            // only after the next enable.
+            // References are resolved first, so a button left unassigned in the inspector is wired
+            // on this enable too.
+            ResolveReferences();
             selectButton?.onClick.AddListener(Click);
         }
 

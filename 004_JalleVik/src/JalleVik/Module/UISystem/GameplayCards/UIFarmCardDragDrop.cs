@@ -248,11 +248,11 @@ namespace JalleVik.Module.UISystem.GameplayCards
                 return;
             }
 
-            Vector3 position = rectTransform.position;
+            Vector3 position = rectTransform.TransformPoint(rectTransform.rect.center);
             rectTransform.pivot = pivot;
-            // Changing the pivot moves the rect on screen; adding back the difference keeps it in
-            // place.
-            Vector3 offset = position - rectTransform.position;
+            // Changing the pivot moves the rect on screen around the same position; adding back
+            // how far its centre moved keeps it in place.
+            Vector3 offset = position - rectTransform.TransformPoint(rectTransform.rect.center);
             rectTransform.position += offset;
         }
 

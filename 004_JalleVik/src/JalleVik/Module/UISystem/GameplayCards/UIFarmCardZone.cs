@@ -156,7 +156,8 @@ namespace JalleVik.Module.UISystem.GameplayCards
                 // Edge cards sit lowest. With 5 cards, 120 spacing and 34 arc height, the outer
                 // cards land at x = ±240 and y = offset - 34.
                 float y = fanCenterYOffset - Mathf.Abs(normalizedPosition) * fanArcHeight;
-                float angle = -fanMaxAngle + angleStep * i;
+                // Measured from the centre, so a lone card stands upright.
+                float angle = angleStep * fromCenter;
 
                 // Anchor and pivot are bottom-centre, so x spreads out from the container's middle
                 // and y rises from its bottom edge.

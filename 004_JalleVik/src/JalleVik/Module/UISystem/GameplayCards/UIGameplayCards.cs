@@ -244,6 +244,9 @@ namespace JalleVik.Module.UISystem.GameplayCards
             if (boardZone?.CardStackPrefab == null)
                 return;
 
+            // Stacks whose root card has left the board are dropped, so they are not drawn with
+            // stale cards.
+            boardStacks.RemoveAll(stackData => FindBoardCardByInstanceId(stackData.RootInstanceId) == null);
             // Board cards that have no stack yet, such as cards placed by the session rather than
             // by a drop, get a stack here before drawing, so every board card is drawn exactly
             // once.
@@ -457,7 +460,10 @@ namespace JalleVik.Module.UISystem.GameplayCards
                 // Rotation and scale are taken in world terms so the clone matches what is on
                 // screen, even though it now sits under a different parent.
                 cloneRect.localRotation = sourceView.transform.rotation;
-                cloneRect.localScale = sourceView.transform.lossyScale;
+                // The group's own scale, the canvas scale among it, is divided out, since the
+                // source's world scale already holds it.
+                Vector3 groupScale = group.lossyScale;
+                cloneRect.localScale = Vector3.Scale(sourceView.transform.lossyScale, new Vector3(1f / groupScale.x, 1f / groupScale.y, 1f / groupScale.z));
                 // Clones are placed in the animation layer's space, which lies over the whole
                 // canvas, so they can fly past the board's bounds and masks.
                 cloneRect.anchoredPosition = WorldToLayerLocal(sourceView.transform.position);
@@ -515,8 +521,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
             if (data?.GetFruitIcon == null || data.GetHarvestTarget == null)
                 return;
 
-            PlaySfx(SoundName.SOUND_EFFECT_INGREDIENT_HARVEST);
-
+            // The harvest sound has already been played by TryStack.
             Sprite sprite = data.GetFruitIcon(fruitType);
             RectTransform target = data.GetHarvestTarget();
             if (sprite == null || target == null)

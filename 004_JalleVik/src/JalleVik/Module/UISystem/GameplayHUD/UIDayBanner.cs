@@ -54,7 +54,9 @@ namespace JalleVik.Module.UISystem.GameplayHUD
 
         private void OnDisable()
         {
+            // The killed sequence never reaches its hide callback, so the banner is hidden here.
             KillAnimation();
+            SetHidden();
         }
 
         private void OnDestroy()

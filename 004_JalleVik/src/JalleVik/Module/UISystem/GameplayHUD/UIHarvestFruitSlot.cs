@@ -52,7 +52,11 @@ namespace JalleVik.Module.UISystem.GameplayHUD
 
             currentFruit = fruitType;
             hasInitialized = true;
-            iconImage.sprite = icon;
+            // A clear keeps the fruit's sprite, so the shrink shows the fruit and not a blank.
+            if (!isClear)
+            {
+                iconImage.sprite = icon;
+            }
 
             iconImage.enabled = hasFruit || isClear;
             // During a clear the icon stays visible so the shrink can be seen; the completion

@@ -29,6 +29,9 @@ namespace JalleVik.Module.UISystem.Splash
             // Stops any earlier progress coroutine so two loops never write to the bar at once.
             StopCoroutines();
             ResolveReferences();
+            // Turns the slider back on after an earlier end of the splash faded and switched it
+            // off.
+            ResolveLoadingCanvasGroup()?.gameObject.SetActive(true);
             // Undoes HideImmediately, which switched off canvases and zeroed canvas group alpha.
             EnableCanvasRendering();
             initProgressCoroutine = StartCoroutine(UpdateInitProgress());
