@@ -95,32 +95,27 @@ namespace JalleVik.CoreSystems.MasterDatabase
 
         public List<UserCurrencyDTO> LoadUserCurrencies()
         {
-            UserMasterData loadedMasterData = LoadMasterData();
-            return loadedMasterData.UserCurrencies;
+            return LoadMasterData().UserCurrencies;
         }
 
         public List<UserShopPackageDTO> LoadUserShopPackages()
         {
-            UserMasterData loadedMasterData = LoadMasterData();
-            return loadedMasterData.UserShopPackages;
+            return LoadMasterData().UserShopPackages;
         }
 
         public List<UserLevelStatusDTO> LoadUserLevelStatuses()
         {
-            UserMasterData loadedMasterData = LoadMasterData();
-            return loadedMasterData.UserLevelStatuses;
+            return LoadMasterData().UserLevelStatuses;
         }
 
         public int LoadBestLevel()
         {
-            UserMasterData loadedMasterData = LoadMasterData();
-            return loadedMasterData.BestLevel;
+            return LoadMasterData().BestLevel;
         }
 
         public int LoadBestRevenue()
         {
-            UserMasterData loadedMasterData = LoadMasterData();
-            return loadedMasterData.BestRevenue;
+            return LoadMasterData().BestRevenue;
         }
 
         public void SaveMasterData(UserMasterData masterData)

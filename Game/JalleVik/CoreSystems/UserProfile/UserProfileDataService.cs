@@ -26,9 +26,7 @@ namespace JalleVik.CoreSystems.UserProfile
         {
             // No stored profile gives a new object with default name and no id; the controller
             // fills in the id.
-            var loadedData = this.DataService.LoadData<UserProfileData>() ?? new UserProfileData();
-
-            return loadedData;
+            return this.DataService.LoadData<UserProfileData>() ?? new UserProfileData();
         }
 
         public void SaveUserProfileData(UserProfileData userProfileData)
