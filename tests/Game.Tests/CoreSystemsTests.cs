@@ -103,8 +103,8 @@ namespace Game.Tests
             wallet.Add("coin", 50);
             wallet.Spend("coin", 30);
             wallet.Set("gem", 2);
-            Assert.True(wallet.IsEnought("coin", 120));
-            Assert.False(wallet.IsEnought("coin", 121));
+            Assert.True(wallet.IsEnough("coin", 120));
+            Assert.False(wallet.IsEnough("coin", 121));
 
             new UserMasterDataController().OnInit();
             var nextLaunch = new UserCurrencyController();

@@ -17,14 +17,14 @@ namespace JalleVik.CoreSystems.Currency
         readonly string RESOURCE_PACKER_PATH = "Packers/Packer_Currency";
         readonly string RESOURCE_SO_PATH = "SODatas/Currencies";
         readonly string ADDRESSABLE_SO_LABEL = "CurrencySOs";
-        public Dictionary<string, CurrencyData> CurrencyDTOes => currencyDTOes;
+        public Dictionary<string, CurrencyData> CurrenciesById => currenciesById;
         public bool IsInited { get; private set; }
         public bool IsIniting { get; private set; }
 
 
         private bool useAddressables = false;
         CurrencyDataConfigs currencyDataConfigs;
-        Dictionary<string, CurrencyData> currencyDTOes = new Dictionary<string, CurrencyData>();
+        Dictionary<string, CurrencyData> currenciesById = new Dictionary<string, CurrencyData>();
         private Sprite[] sprites;
         public event Action OnInitCompleted;
 
@@ -64,12 +64,12 @@ namespace JalleVik.CoreSystems.Currency
             {
                 string id = currencyDTO.Id;
                 // Entries with an empty id are skipped, and for duplicate ids the first one wins.
-                if (!string.IsNullOrEmpty(id) && !currencyDTOes.ContainsKey(id))
+                if (!string.IsNullOrEmpty(id) && !currenciesById.ContainsKey(id))
                 {
                     CurrencyData currencyData = new CurrencyData();
                     currencyData.SetCurrencyDTO(currencyDTO);
                     currencyData.SetCurrencySprite(GetSprite(currencyDTO.CurrencyAtlasIndex));
-                    currencyDTOes.Add(id, currencyData);
+                    currenciesById.Add(id, currencyData);
                 }
             }
             // Ready is flagged before listeners run, so handlers can query the controller.
@@ -81,28 +81,28 @@ namespace JalleVik.CoreSystems.Currency
         public CurrencyData GetCurrencyById(string id)
         {
             // A null id throws from ContainsKey.
-            if (!currencyDTOes.ContainsKey(id))
+            if (!currenciesById.ContainsKey(id))
                 return null;
-            return currencyDTOes[id];
+            return currenciesById[id];
         }
         public CurrencyData GetCurrencyByName(string name)
         {
-            if (currencyDTOes.Values == null)
+            if (currenciesById.Values == null)
                 return null;
 
             // Linear scan; with duplicate names the first match wins in dictionary order.
-            return new List<CurrencyData>(currencyDTOes.Values).Find(currencyData => currencyData.CurrencyDTO.Value.Name == name);
+            return new List<CurrencyData>(currenciesById.Values).Find(currencyData => currencyData.CurrencyDTO.Value.Name == name);
         }
         public bool HasCurrencyById(string id)
         {
-            return currencyDTOes.ContainsKey(id);
+            return currenciesById.ContainsKey(id);
         }
         public bool HasCurrencyByName(string name)
         {
-            if (currencyDTOes.Values == null)
+            if (currenciesById.Values == null)
                 return false;
 
-            return new List<CurrencyData>(currencyDTOes.Values).Exists(currencyData => currencyData.CurrencyDTO.Value.Name == name);
+            return new List<CurrencyData>(currenciesById.Values).Exists(currencyData => currencyData.CurrencyDTO.Value.Name == name);
         }
         public Sprite GetSprite(int index)
         {
@@ -118,11 +118,11 @@ namespace JalleVik.CoreSystems.Currency
         }
         public List<string> GetAllCurrencyIds()
         {
-            return new List<string>(currencyDTOes.Keys);
+            return new List<string>(currenciesById.Keys);
         }
         public List<CurrencyData> GetAllCurrencies()
         {
-            return new List<CurrencyData>(currencyDTOes.Values);
+            return new List<CurrencyData>(currenciesById.Values);
         }
         public List<CurrencyData> GetCurrencyDatasByIds(List<string> ids)
         {
@@ -132,15 +132,15 @@ namespace JalleVik.CoreSystems.Currency
                 return currencyDatas;
             foreach (string id in ids)
             {
-                if (currencyDTOes.ContainsKey(id))
-                    currencyDatas.Add(currencyDTOes[id]);
+                if (currenciesById.ContainsKey(id))
+                    currencyDatas.Add(currenciesById[id]);
             }
             return currencyDatas;
         }
         public void Release()
         {
             EventBus<OnReleaseCurrencyControllerEvent>.Raise(default);
-            currencyDTOes.Clear();
+            currenciesById.Clear();
             // Clearing the event removes every subscriber, so listeners must subscribe again after
             // a new init.
             OnInitCompleted = null;

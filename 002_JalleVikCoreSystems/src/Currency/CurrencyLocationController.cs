@@ -14,12 +14,12 @@ namespace JalleVik.CoreSystems.Currency
     {
         readonly string RESOURCE_SO_PATH = "SODatas/CurrencyLocations";
         readonly string ADDRESSABLE_LOCATION_SO_LABEL = "CurrencyLocationSOs";
-        public Dictionary<string, CurrencyLocationData> CurrencyLocationDTOes => currencyLocationDTOes;
+        public Dictionary<string, CurrencyLocationData> CurrencyLocationsByUIName => currencyLocationsByUIName;
         public bool IsInited { get; private set; }
         public bool IsIniting { get; private set; }
 
         private CurrencyLocationDataConfigs currencyLocationDataConfigs;
-        Dictionary<string, CurrencyLocationData> currencyLocationDTOes = new Dictionary<string, CurrencyLocationData>();
+        Dictionary<string, CurrencyLocationData> currencyLocationsByUIName = new Dictionary<string, CurrencyLocationData>();
         public event Action OnInitCompleted;
         private bool useAddressables = false;
 
@@ -55,11 +55,11 @@ namespace JalleVik.CoreSystems.Currency
                 string uiName = currencyLocationDTO.UIName;
                 // Keyed by UI name rather than id; empty names are skipped, and for duplicate
                 // names the first one wins.
-                if (!string.IsNullOrEmpty(uiName) && !currencyLocationDTOes.ContainsKey(uiName))
+                if (!string.IsNullOrEmpty(uiName) && !currencyLocationsByUIName.ContainsKey(uiName))
                 {
                     CurrencyLocationData currencyLocationData = new CurrencyLocationData();
                     currencyLocationData.SetCurrencyLocationDTO(currencyLocationDTO);
-                    currencyLocationDTOes.Add(uiName, currencyLocationData);
+                    currencyLocationsByUIName.Add(uiName, currencyLocationData);
                 }
             }
             // Ready is flagged before listeners run.
@@ -70,9 +70,9 @@ namespace JalleVik.CoreSystems.Currency
 
         public CurrencyLocationData GetCurrencyLocationByUIName(string uiName)
         {
-            if (!currencyLocationDTOes.ContainsKey(uiName))
+            if (!currencyLocationsByUIName.ContainsKey(uiName))
                 return null;
-            return currencyLocationDTOes[uiName];
+            return currencyLocationsByUIName[uiName];
         }
         /// <summary>
         /// Returns null for an unknown screen, and the stored list itself, so callers who change it
@@ -80,23 +80,23 @@ namespace JalleVik.CoreSystems.Currency
         /// </summary>
         public List<string> GetCurrenciesAtLocation(string uiName)
         {
-            if (!currencyLocationDTOes.ContainsKey(uiName))
+            if (!currencyLocationsByUIName.ContainsKey(uiName))
                 return null;
-            return currencyLocationDTOes[uiName].CurrencyLocationDTO.Value.Currencies;
+            return currencyLocationsByUIName[uiName].CurrencyLocationDTO.Value.Currencies;
         }
         public List<CurrencyLocationData> GetAllCurrencyLocations()
         {
-            return new List<CurrencyLocationData>(currencyLocationDTOes.Values);
+            return new List<CurrencyLocationData>(currencyLocationsByUIName.Values);
         }
         public List<string> GetAllCurrencyLocationIds()
         {
-            return new List<string>(currencyLocationDTOes.Keys);
+            return new List<string>(currencyLocationsByUIName.Keys);
         }
 
         public void Release()
         {
             EventBus<OnReleaseCurrencyLocationControllerEvent>.Raise(default);
-            currencyLocationDTOes.Clear();
+            currencyLocationsByUIName.Clear();
             // Clearing the event removes every subscriber, so listeners must subscribe again after
             // a new init.
             OnInitCompleted = null;

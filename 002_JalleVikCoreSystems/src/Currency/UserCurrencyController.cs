@@ -75,7 +75,7 @@ namespace JalleVik.CoreSystems.Currency
         {
             // Every currency known to CurrencyDataController that has no saved balance starts at
             // its InitialValue.
-            foreach (CurrencyData currency in LocatorService.GetInstance<CurrencyDataController>().CurrencyDTOes.Values)
+            foreach (CurrencyData currency in LocatorService.GetInstance<CurrencyDataController>().CurrenciesById.Values)
             {
                 if (!userCurrencyDatas.ContainsKey(currency.CurrencyDTO.Value.Id))
                 {
@@ -162,7 +162,7 @@ namespace JalleVik.CoreSystems.Currency
             return GetUserCurrencyData(currencyId);
         }
 
-        public bool IsEnought(string currencyId, int amount)
+        public bool IsEnough(string currencyId, int amount)
         {
             UserCurrencyData currency = GetUserCurrencyData(currencyId);
             // Compares with >=, so a balance equal to the amount counts as enough.
@@ -178,7 +178,7 @@ namespace JalleVik.CoreSystems.Currency
 
         public bool Spend(string currencyId, int amount)
         {
-            // No check against the balance here; callers check IsEnought first, since a spend
+            // No check against the balance here; callers check IsEnough first, since a spend
             // larger than the balance would store a negative amount.
             return Set(currencyId, GetUserCurrencyData(currencyId).ValueCurrent.Value - amount);
         }

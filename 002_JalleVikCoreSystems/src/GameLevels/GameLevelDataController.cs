@@ -52,7 +52,7 @@ namespace JalleVik.CoreSystems.GameLevels
     {
         #region VARIABLES
 
-        public System.Collections.Generic.Dictionary<string, GameLevelData> GameLevelDTOes => gameLevelDTOes;
+        public Dictionary<string, GameLevelData> GameLevelsById => gameLevelsById;
         public GameLevelData GameLevelChosen => gameLevelChosen;
         public bool IsInited { get; private set; }
         public bool IsIniting { get; private set; }
@@ -65,7 +65,7 @@ namespace JalleVik.CoreSystems.GameLevels
         private ResourcesSODataLoader<GameLevelSO> gameLevelService;
         private AddressableSOServiceGeneric<GameLevelSO> addressableGameLevelService;
         private bool useAddressables;
-        private System.Collections.Generic.Dictionary<string, GameLevelData> gameLevelDTOes = new();
+        private Dictionary<string, GameLevelData> gameLevelsById = new();
         private GameLevelData gameLevelChosen;
         private readonly List<AsyncOperationHandle<GameObject>> levelPrefabHandles = new();
 
@@ -115,12 +115,12 @@ namespace JalleVik.CoreSystems.GameLevels
             {
                 var gameLevelDTO = levelSO.GameLevelDTO;
                 string levelId = gameLevelDTO.LevelId;
-                if (!string.IsNullOrEmpty(levelId) && !gameLevelDTOes.ContainsKey(levelId))
+                if (!string.IsNullOrEmpty(levelId) && !gameLevelsById.ContainsKey(levelId))
                 {
                     GameLevelData gameLevelData = new GameLevelData();
                     gameLevelData.SetGameLevelSO(levelSO);
                     gameLevelData.SetGameLevelDTO(gameLevelDTO);
-                    gameLevelDTOes.Add(levelId, gameLevelData);
+                    gameLevelsById.Add(levelId, gameLevelData);
                     LoadLevelPrefabsForLevel(gameLevelData);
                 }
             }
@@ -162,20 +162,20 @@ namespace JalleVik.CoreSystems.GameLevels
         #region GET LEVEL
         public GameLevelData GetGameLevelById(string id)
         {
-            if (!gameLevelDTOes.ContainsKey(id))
+            if (!gameLevelsById.ContainsKey(id))
             {
                 return null;
             }
-            return gameLevelDTOes[id];
+            return gameLevelsById[id];
         }
 
         public GameLevelData GetFirstGameLevel()
         {
-            if (gameLevelDTOes.Count <= 0)
+            if (gameLevelsById.Count <= 0)
             {
                 return null;
             }
-            return gameLevelDTOes.Values.First();
+            return gameLevelsById.Values.First();
         }
 
         public GameLevelData GetFirstPlayableGameLevel()
@@ -187,7 +187,7 @@ namespace JalleVik.CoreSystems.GameLevels
         public List<GameLevelData> GetAllGameLevels()
         {
             List<GameLevelData> gameLevelDatas = new List<GameLevelData>();
-            foreach (var value in gameLevelDTOes.Values)
+            foreach (var value in gameLevelsById.Values)
             {
                 gameLevelDatas.Add(value);
             }
@@ -249,7 +249,7 @@ namespace JalleVik.CoreSystems.GameLevels
         public void Release()
         {
             EventBus<OnReleaseGameLevelDataControllerEvent>.Raise(new OnReleaseGameLevelDataControllerEvent { });
-            gameLevelDTOes.Clear();
+            gameLevelsById.Clear();
             foreach (var handle in levelPrefabHandles)
             {
                 if (handle.IsValid())

@@ -108,11 +108,9 @@ namespace JalleVik.CoreSystems.GameLevels
         /// <summary>
         /// Returns null when no level is unlocked.
         /// </summary>
-        public UserLevelStatusData GetHightestUnlockedLevelStatusData()
+        public UserLevelStatusData GetHighestUnlockedLevelStatusData()
         {
-            var levelId = GetHighestUnlockedLevelId();
-            var levelStatus = GetUserLevelStatusData(levelId);
-            return levelStatus;
+            return GetUserLevelStatusData(GetHighestUnlockedLevelId());
         }
 
         public UserLevelStatusData GetUserLevelStatusData(string levelId)

@@ -7,9 +7,9 @@ namespace JalleVik.CoreSystems.ShopPackage
     /// </summary>
     public interface IUserShopPackageDataStore
     {
-        List<global::UserShopPackageDTO> LoadUserShopPackages();
-        void SaveUserShopPackage(global::UserShopPackageDTO userShopPackage);
-        void SaveUserShopPackages(List<global::UserShopPackageDTO> userShopPackages);
+        List<UserShopPackageDTO> LoadUserShopPackages();
+        void SaveUserShopPackage(UserShopPackageDTO userShopPackage);
+        void SaveUserShopPackages(List<UserShopPackageDTO> userShopPackages);
         void DeleteUserShopPackage(string packageId);
         void DeleteUserShopPackages();
     }

@@ -164,7 +164,7 @@ namespace JalleVik.CoreSystems.ShopPackage
             return GetShopPackageData(packageId)?.ShopPackageSprite.Value;
         }
 
-        #region Spirte
+        #region Sprite
 
         /// <summary>
         /// Returns null for an empty or "NONE" path; sprites are not cached here.
@@ -246,11 +246,11 @@ namespace JalleVik.CoreSystems.ShopPackage
         /// </summary>
         private bool IsSpendRequiredItemValid(PackageDTO packageDTO)
         {
-            string index = packageDTO.ItemId;
+            string itemId = packageDTO.ItemId;
             int requiredQuantity = packageDTO.Amount;
             IShopData itemShopPackageManager =
                 PrefixShopUtils.GetManagerTypeByPrefix(packageDTO.Prefix);
-            return itemShopPackageManager?.IsEnought(index, requiredQuantity) ?? false;
+            return itemShopPackageManager?.IsEnough(itemId, requiredQuantity) ?? false;
         }
 
         private void SpendItemRequired(ShopPackageData packageData, PackageDTO packageDTO)

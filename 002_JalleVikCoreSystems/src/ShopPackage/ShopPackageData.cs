@@ -32,8 +32,8 @@ namespace JalleVik.CoreSystems.ShopPackage
 
         public Action<ShopPackageData> GetActionOnBuy(PackageDTO packageDTO)
         {
-            return OnBuyPackageActions.TryGetValue(packageDTO, out Action<ShopPackageData> shopPackage)
-                ? shopPackage
+            return OnBuyPackageActions.TryGetValue(packageDTO, out Action<ShopPackageData> action)
+                ? action
                 : null;
         }
 

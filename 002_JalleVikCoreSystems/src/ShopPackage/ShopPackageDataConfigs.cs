@@ -27,11 +27,11 @@ namespace JalleVik.CoreSystems.ShopPackage
 
         public List<ShopPackageDTO> GetAllShopPackageSorted()
         {
-            List<ShopPackageDTO> shopPackageDtOs = Data.Values.ToList();
+            List<ShopPackageDTO> shopPackageDTOs = Data.Values.ToList();
             // Ascending PriorityOrder, so a package with priority 1 comes before one with priority
             // 5.
-            shopPackageDtOs.Sort((a, b) => a.PriorityOrder.CompareTo(b.PriorityOrder));
-            return shopPackageDtOs;
+            shopPackageDTOs.Sort((a, b) => a.PriorityOrder.CompareTo(b.PriorityOrder));
+            return shopPackageDTOs;
         }
     }
 }

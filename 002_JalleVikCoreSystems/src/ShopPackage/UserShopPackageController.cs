@@ -44,8 +44,7 @@ namespace JalleVik.CoreSystems.ShopPackage
                 return;
             }
 
-            List<UserShopPackageDTO> userShopPackages = userShopPackageDataStore.LoadUserShopPackages();
-            LoadUserShopPackageDictionary(userShopPackages);
+            LoadUserShopPackageDictionary(userShopPackageDataStore.LoadUserShopPackages());
             LoadShopPackageInitial();
             ApplyDefaultOwnedPackages();
             //update
@@ -69,8 +68,8 @@ namespace JalleVik.CoreSystems.ShopPackage
         {
             //if user package dictionary does not contain a package which ShopPackageController contains then create it
             ShopPackageController shopPackageController = LocatorService.GetInstance<ShopPackageController>();
-            Dictionary<string, ShopPackageData> keyValuePairsInController = shopPackageController.ShopPackages;
-            foreach (ShopPackageData shopPackage in keyValuePairsInController.Values)
+            Dictionary<string, ShopPackageData> shopPackages = shopPackageController.ShopPackages;
+            foreach (ShopPackageData shopPackage in shopPackages.Values)
             {
                 if (userShopPackageDatas.ContainsKey(shopPackage.ShopPackageDTO.Value.ID) == false)
                 {
@@ -116,23 +115,23 @@ namespace JalleVik.CoreSystems.ShopPackage
         }
         public List<UserShopPackageData> GetAllUserShopPackageDataSorted()
         {
-            List<UserShopPackageData> userShopPackageDatas = this.userShopPackageDatas.Values.ToList();
-            userShopPackageDatas.Sort((a,b)=>a.ShopPackageData.Value.ShopPackageDTO.Value.PriorityOrder.CompareTo(b.ShopPackageData.Value.ShopPackageDTO.Value.PriorityOrder));
-            return userShopPackageDatas;
+            List<UserShopPackageData> sortedDatas = userShopPackageDatas.Values.ToList();
+            sortedDatas.Sort((a,b)=>a.ShopPackageData.Value.ShopPackageDTO.Value.PriorityOrder.CompareTo(b.ShopPackageData.Value.ShopPackageDTO.Value.PriorityOrder));
+            return sortedDatas;
         }
         public List<UserShopPackageData> GetUserShopPackageData(List<string> rewardIDs)
         {
-            List<UserShopPackageData> userSHopPackages = new(); 
+            List<UserShopPackageData> userShopPackages = new(); 
             foreach (var shopPackage in LocatorService.GetInstance<ShopPackageController>()?.ShopPackages)
             {
                 // Kiểm tra nếu ShopPackageDTO có bất kỳ reward item nào khớp với ID
                 if (shopPackage.Value.ShopPackageDTO.Value.RewardItems.Any(reward => rewardIDs.Contains(reward.ItemId)))
                 {
                     UserShopPackageData userShopPackage = GetUserShopPackageData(shopPackage.Key);
-                    if(userShopPackage != null) userSHopPackages.Add(userShopPackage);
+                    if(userShopPackage != null) userShopPackages.Add(userShopPackage);
                 }
             }
-            return userSHopPackages;
+            return userShopPackages;
         }
 
         #endregion

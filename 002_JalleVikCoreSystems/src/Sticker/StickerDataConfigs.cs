@@ -25,10 +25,10 @@ namespace JalleVik.CoreSystems.Sticker
 
         public List<StickerDTO> GetAllStickersSorted()
         {
-            List<StickerDTO> stickerDtOs = Data.Values.ToList();
+            List<StickerDTO> stickerDTOs = Data.Values.ToList();
             // Ordinal comparison gives a culture-independent order, so "B" sorts before "a".
-            stickerDtOs.Sort((a, b) => string.CompareOrdinal(a.Id, b.Id));
-            return stickerDtOs;
+            stickerDTOs.Sort((a, b) => string.CompareOrdinal(a.Id, b.Id));
+            return stickerDTOs;
         }
     }
 }

@@ -13,13 +13,13 @@ namespace JalleVik.CoreSystems.Sticker
     /// </summary>
     public class StickerDataController
     {
-        private readonly Dictionary<string, StickerData> stickerDTOes = new();
+        private readonly Dictionary<string, StickerData> stickersById = new();
         private readonly Dictionary<string, Sprite> spriteCacheByPath = new();
 
         private const string ResourceSoPath = "SODatas/Stickers";
         private const string AddressableSoLabel = "StickerSOs";
 
-        public Dictionary<string, StickerData> StickerDTOes => stickerDTOes;
+        public Dictionary<string, StickerData> StickersById => stickersById;
 
         public IReadOnlyDictionary<string, Sprite> SpriteCacheByPath => spriteCacheByPath;
 
@@ -66,7 +66,7 @@ namespace JalleVik.CoreSystems.Sticker
         /// </summary>
         private void UpdateStickerDataDictionary()
         {
-            stickerDTOes.Clear();
+            stickersById.Clear();
             spriteCacheByPath.Clear();
 
             // Stickers are walked in ordinal Id order, so when two entries share an Id the first
@@ -79,7 +79,7 @@ namespace JalleVik.CoreSystems.Sticker
                     continue;
                 }
 
-                if (stickerDTOes.ContainsKey(stickerDto.Id))
+                if (stickersById.ContainsKey(stickerDto.Id))
                 {
                     continue;
                 }
@@ -89,12 +89,12 @@ namespace JalleVik.CoreSystems.Sticker
                 data.SetStickerSprite(GetOrLoadSprite(stickerDto.SpriteResourcePath, stickerDto.Id));
                 data.SetPackageSprite(GetOrLoadSprite(stickerDto.PackageSpriteResourcePath, stickerDto.Id));
                 data.SetIconSprite(GetOrLoadSprite(stickerDto.IconSpriteResourcePath, stickerDto.Id));
-                stickerDTOes.Add(stickerDto.Id, data);
+                stickersById.Add(stickerDto.Id, data);
             }
 
             // IsInited is set before listeners are notified, so handlers of either event see the
             // controller as ready.
-            Debug.Log("[StickerDataController] Loaded | SUCCESS | Total Stickers: " + stickerDTOes.Count);
+            Debug.Log("[StickerDataController] Loaded | SUCCESS | Total Stickers: " + stickersById.Count);
             IsInited = true;
             OnInitCompleted?.Invoke();
             EventBus<OnInitializeStickerDataControllerEvent>.Raise(new OnInitializeStickerDataControllerEvent());
@@ -133,12 +133,12 @@ namespace JalleVik.CoreSystems.Sticker
         /// </summary>
         public StickerData GetStickerById(string id)
         {
-            return !stickerDTOes.ContainsKey(id) ? null : stickerDTOes[id];
+            return !stickersById.ContainsKey(id) ? null : stickersById[id];
         }
 
         public bool HasStickerById(string id)
         {
-            return stickerDTOes.ContainsKey(id);
+            return stickersById.ContainsKey(id);
         }
 
         public Sprite GetSprite(string id)
@@ -152,7 +152,7 @@ namespace JalleVik.CoreSystems.Sticker
         /// </summary>
         public List<StickerData> GetAllStickers()
         {
-            return new List<StickerData>(stickerDTOes.Values);
+            return new List<StickerData>(stickersById.Values);
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace JalleVik.CoreSystems.Sticker
             EventBus<OnReleaseStickerDataControllerEvent>.Raise(new OnReleaseStickerDataControllerEvent());
 
             stickerDataConfigs?.Release();
-            stickerDTOes.Clear();
+            stickersById.Clear();
             spriteCacheByPath.Clear();
             OnInitCompleted = null;
 

@@ -116,12 +116,12 @@ namespace JalleVik.CoreSystems.Sticker
         private void LoadStickerInitial()
         {
             StickerDataController stickerDataController = LocatorService.GetInstance<StickerDataController>();
-            if (stickerDataController?.StickerDTOes == null)
+            if (stickerDataController?.StickersById == null)
             {
                 return;
             }
 
-            foreach (StickerData stickerData in stickerDataController.StickerDTOes.Values)
+            foreach (StickerData stickerData in stickerDataController.StickersById.Values)
             {
                 StickerDTO stickerDto = stickerData.StickerDTO.Value;
                 if (stickerDto == null || userStickerDatas.ContainsKey(stickerDto.Id))

@@ -9,7 +9,7 @@ namespace JalleVik.CoreSystems.ShopPackage
     public interface IShopData
     {
         object GetData(string id);
-        bool IsEnought(string id, int amount);
+        bool IsEnough(string id, int amount);
         bool Add(string id, int amount);
         bool Spend(string id, int amount);
         Sprite GetSprite(string id);
