@@ -95,7 +95,7 @@ namespace Game.Tests
 
             manager.Hide(ScreenA);
             RunUntil(() => manager.IsHiddenUI(ScreenA));
-            Assert.False(manager.OnStackHasHandlers());
+            Assert.False(manager.StackHasHandlers());
         }
 
         [Fact]

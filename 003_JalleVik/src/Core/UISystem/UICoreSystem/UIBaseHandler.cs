@@ -11,7 +11,7 @@ namespace JalleVik.Core.UISystem.UICoreSystem
     {
         public event Action OnBeginShowing;
         public event Action OnEndShowing;
-        public event Action OnBeginHidding;
+        public event Action OnBeginHiding;
         public event Action OnEndHiding;
 
         readonly string ROOT_NAME_DEFAULT = "UIRoot";
@@ -27,7 +27,7 @@ namespace JalleVik.Core.UISystem.UICoreSystem
         protected UIStatus UIStatus = UIStatus.INVALID;
         protected int transitionVersion = 0;
         protected int orderInLayer = 0;
-        protected long mappinngIdentifier = -1;
+        protected long mappingIdentifier = -1;
 
         protected GameObject UIInstance;
         protected GameObject rootUI;
@@ -78,9 +78,9 @@ namespace JalleVik.Core.UISystem.UICoreSystem
             ConfigureUICanvas();
         }
 
-        void ConfigureUIBase(GameObject UIInstance)
+        void ConfigureUIBase(GameObject instance)
         {
-            UIBaseComponent = UIInstance.GetComponent<UIBase>();
+            UIBaseComponent = instance.GetComponent<UIBase>();
             if (UIBaseComponent != null) {
                 ResetUIBase();
             }
@@ -98,13 +98,13 @@ namespace JalleVik.Core.UISystem.UICoreSystem
             }
 
             UIBaseComponent.SetHandler(this);
-            OnBeginHidding = null;
+            OnBeginHiding = null;
             OnEndHiding = null;
             OnBeginShowing = null;
             OnEndShowing = null;
             OnBeginShowing += UIBaseComponent.OnBeginShowing;
             OnEndShowing += UIBaseComponent.OnEndShowing;
-            OnBeginHidding += UIBaseComponent.OnBeginHiding;
+            OnBeginHiding += UIBaseComponent.OnBeginHiding;
             OnEndHiding += UIBaseComponent.OnEndHiding;
         }
 
@@ -133,17 +133,16 @@ namespace JalleVik.Core.UISystem.UICoreSystem
         #region LOAD
         public void SetMappingIdentifier(long identifier)
         {
-            this.mappinngIdentifier = identifier;
+            this.mappingIdentifier = identifier;
         }
         public void AutoLoadMappingIdentifier()
         {
-            long newIdentifier = LoadMappingIdentifierFromAttribute(this);
-            this.SetMappingIdentifier(newIdentifier);
+            this.SetMappingIdentifier(LoadMappingIdentifierFromAttribute(this));
         }
         public long LoadAndReturnMappingIdentifier()
         {
-            mappinngIdentifier = LoadMappingIdentifierFromAttribute(this);
-            return mappinngIdentifier;
+            mappingIdentifier = LoadMappingIdentifierFromAttribute(this);
+            return mappingIdentifier;
         }
         /// <summary>
         /// -1 means not loaded yet. A type without the attribute also yields -1, so it is looked up
@@ -151,16 +150,16 @@ namespace JalleVik.Core.UISystem.UICoreSystem
         /// </summary>
         public long GetMappingIdentifier()
         {
-            if (mappinngIdentifier != -1)
-                return mappinngIdentifier;
+            if (mappingIdentifier != -1)
+                return mappingIdentifier;
             else
                 return LoadAndReturnMappingIdentifier();
         }
-        public static long LoadMappingIdentifierFromAttribute(UIBaseHandler uIBaseHandler)
+        public static long LoadMappingIdentifierFromAttribute(UIBaseHandler handler)
         {
             // Passing true means the attribute is inherited, so a subclass without its own
             // attribute uses its base class's identifier.
-            var attributes = uIBaseHandler.GetType().GetCustomAttributes(typeof(UIMappingIdentifierAttribute), true);
+            var attributes = handler.GetType().GetCustomAttributes(typeof(UIMappingIdentifierAttribute), true);
 
             if (attributes.Length > 0) {
                 return ((UIMappingIdentifierAttribute)attributes[0]).MappingIdentifier;
@@ -271,7 +270,7 @@ namespace JalleVik.Core.UISystem.UICoreSystem
                     UIStatus = UIStatus.HIDING;
                     transitionVersion++;
                     OnEndShowing?.Invoke();
-                    OnBeginHidding?.Invoke();
+                    OnBeginHiding?.Invoke();
                     runAnimation?.Invoke();
                     break;
                 // A screen never shown yet has no show to end.
@@ -279,7 +278,7 @@ namespace JalleVik.Core.UISystem.UICoreSystem
                 case UIStatus.SHOWED:
                     UIStatus = UIStatus.HIDING;
                     transitionVersion++;
-                    OnBeginHidding?.Invoke();
+                    OnBeginHiding?.Invoke();
                     runAnimation?.Invoke();
                     break;
             }

@@ -159,28 +159,28 @@ namespace JalleVik.Core.UISystem.UICoreSystem
                 if (type.IsClass && !type.IsAbstract && typeof(UIBaseHandler).IsAssignableFrom(type) && type != typeof(UIBaseHandler))
                 {
                     var loadOnStartupAttribute = type.GetCustomAttribute<UILoadOnStartupAttribute>();
-                    var mappingConfig = type.GetCustomAttribute<UIMappingIdentifierAttribute>();
-                    var loadMethodConfig = type.GetCustomAttribute<UILoadMethodAttribute>(); 
-                    var loadResourcePath = type.GetCustomAttribute<UILoadResourcePathAttribute>(); 
+                    var mappingAttribute = type.GetCustomAttribute<UIMappingIdentifierAttribute>();
+                    var loadMethodAttribute = type.GetCustomAttribute<UILoadMethodAttribute>(); 
+                    var resourcePathAttribute = type.GetCustomAttribute<UILoadResourcePathAttribute>(); 
 
                     // A type is registered only with all three of startup, mapping and load-method
                     // attributes; a later type with the same identifier overwrites the earlier
                     // class entry.
-                    if (loadOnStartupAttribute != null && mappingConfig != null && loadMethodConfig != null)
+                    if (loadOnStartupAttribute != null && mappingAttribute != null && loadMethodAttribute != null)
                     {
-                        UIHandlerClasses[mappingConfig.MappingIdentifier] = type;
-                        UIHandlerLoadMethods[type] =  loadMethodConfig.LoadMethod;
+                        UIHandlerClasses[mappingAttribute.MappingIdentifier] = type;
+                        UIHandlerLoadMethods[type] =  loadMethodAttribute.LoadMethod;
                         // Without a resource-path attribute the path is empty, which a RESOURCES
                         // load then passes to Resources.Load as is.
-                        UIHandlerResourcePaths[type] = loadResourcePath?.ResourcePath ?? string.Empty;
+                        UIHandlerResourcePaths[type] = resourcePathAttribute?.ResourcePath ?? string.Empty;
 
                         // A false startup flag still registers the type, so it can be loaded on
                         // the first Show instead.
-                        if (loadOnStartupAttribute.IsLoadOnStartup && !UIHandlerClones.ContainsKey(mappingConfig.MappingIdentifier))
+                        if (loadOnStartupAttribute.IsLoadOnStartup && !UIHandlerClones.ContainsKey(mappingAttribute.MappingIdentifier))
                         {
-                            LoadGUIBaseHandler(type, mappingConfig.MappingIdentifier, loadMethodConfig.LoadMethod, (instance) =>
+                            LoadGUIBaseHandler(type, mappingAttribute.MappingIdentifier, loadMethodAttribute.LoadMethod, (prefab) =>
                             {
-                                InstantiateUIHandler(instance, mappingConfig.MappingIdentifier);
+                                InstantiateUIHandler(prefab, mappingAttribute.MappingIdentifier);
                             });
                         }
                     }
@@ -188,21 +188,21 @@ namespace JalleVik.Core.UISystem.UICoreSystem
             }
         }
 
-        private void InstantiateUIHandler(GameObject instance, long mappingIdentifier)
+        private void InstantiateUIHandler(GameObject prefab, long mappingIdentifier)
         {
             // A null prefab or an identifier already cloned is ignored, so each identifier has at
             // most one clone.
-            if (instance == null || UIHandlerClones.ContainsKey(mappingIdentifier))
+            if (prefab == null || UIHandlerClones.ContainsKey(mappingIdentifier))
             {
                 return;
             }
 
-            if (instance.GetComponent<UIBaseHandler>() == null)
+            if (prefab.GetComponent<UIBaseHandler>() == null)
             {
                 return;
             }
             
-            var clone = Instantiate(instance, GUIHandlerRoot).GetComponent<UIBaseHandler>();
+            var clone = Instantiate(prefab, GUIHandlerRoot).GetComponent<UIBaseHandler>();
             // Read before the layer offset is applied, so the prefab's own order is the base, e.g.
             // 5 in POPUP becomes 55.
             int originalOrder = clone.GetCameraOrderInLayer();
@@ -247,10 +247,10 @@ namespace JalleVik.Core.UISystem.UICoreSystem
         {
             Debug.Log($"[UIManager] Loading GUI Handler Resource: {resourcePath}");
 
-            GameObject instance = Resources.Load<GameObject>(resourcePath);
+            GameObject prefab = Resources.Load<GameObject>(resourcePath);
             // Resources.Load returns null for a missing path, and InstantiateUIHandler then
             // ignores it.
-            actionOnCompleted?.Invoke(instance);
+            actionOnCompleted?.Invoke(prefab);
             
             return null;
         }
@@ -263,8 +263,7 @@ namespace JalleVik.Core.UISystem.UICoreSystem
 
             if (guiReference != null)
             {
-                var gameObject = guiReference.gameObject;
-                actionOnCompleted?.Invoke(gameObject);
+                actionOnCompleted?.Invoke(guiReference.gameObject);
             }
             
             return null;
@@ -292,7 +291,7 @@ namespace JalleVik.Core.UISystem.UICoreSystem
             };
         }
 
-        public bool OnStackHasHandlers()
+        public bool StackHasHandlers()
         {
             return stackHandler.Count > 0;
         }
@@ -341,14 +340,14 @@ namespace JalleVik.Core.UISystem.UICoreSystem
         /// The enumeration runs top-first, so it is reversed to rebuild the kept entries in their
         /// order.
         /// </summary>
-        public void RemoveHandlerFromStack(UIBaseHandler UIBaseHandler)
+        public void RemoveHandlerFromStack(UIBaseHandler handlerToRemove)
         {
-            if (UIBaseHandler == null || !stackHandler.Contains(UIBaseHandler))
+            if (handlerToRemove == null || !stackHandler.Contains(handlerToRemove))
             {
                 return;
             }
 
-            stackHandler = new Stack<UIBaseHandler>(stackHandler.Where(handler => handler != UIBaseHandler).Reverse());
+            stackHandler = new Stack<UIBaseHandler>(stackHandler.Where(handler => handler != handlerToRemove).Reverse());
         }
 
         public void HideTopHandlerInStack()
@@ -358,8 +357,7 @@ namespace JalleVik.Core.UISystem.UICoreSystem
                 return;
             }
 
-            var peekHandler = PeekHandler();
-            peekHandler?.Hide();
+            PeekHandler()?.Hide();
         }
 
         /// <summary>
@@ -372,13 +370,11 @@ namespace JalleVik.Core.UISystem.UICoreSystem
                 return;
             }
 
-            var popHandler = PopHandler();
-            popHandler?.Hide();
+            PopHandler()?.Hide();
             
             if (stackHandler.Count > 0)
             {
-                var peekHandler = PeekHandler();
-                peekHandler?.Show();
+                PeekHandler()?.Show();
             }
         }
         
@@ -505,9 +501,9 @@ namespace JalleVik.Core.UISystem.UICoreSystem
             var type = GetTypeHandler(mappingIdentifier);
             var loadMethod = GetLoadMethodHandler(mappingIdentifier);
             
-            LoadGUIBaseHandler(type, mappingIdentifier, loadMethod,instance =>
+            LoadGUIBaseHandler(type, mappingIdentifier, loadMethod,prefab =>
             {
-                InstantiateUIHandler(instance, mappingIdentifier);
+                InstantiateUIHandler(prefab, mappingIdentifier);
                 // Looked up again because InstantiateUIHandler may have refused the prefab, in
                 // which case this lookup is null and HandleShow does nothing.
                 HandleShow(GetHandler<UIBaseHandler>(mappingIdentifier), useBackKey, viewData, parameters);
@@ -607,12 +603,12 @@ namespace JalleVik.Core.UISystem.UICoreSystem
         /// </summary>
         public void CloseAll()
         {
-            var systemHandlers = UIHandlerClones.Values
+            var alwaysShownIds = UIHandlerClones.Values
                 .Where(handler => handler != null && handler.AlwaysShow)
                 .Select(handler => handler.GetMappingIdentifier())
                 .ToList();
 
-            HideAllGUI(systemHandlers);
+            HideAllGUI(alwaysShownIds);
         }
 
         private void OnDestroy()

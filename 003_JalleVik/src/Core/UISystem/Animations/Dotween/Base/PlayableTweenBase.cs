@@ -100,7 +100,7 @@ namespace JalleVik.Core.UISystem.Animations.Dotween.Base
             }
 
             // Loops go onto the sequence when one exists, otherwise onto the tween.
-            ApplyLoopSettings(hasSequence ? sequenceCurrent : (Tween)tweenCurrent);
+            ApplyLoopSettings(hasSequence ? sequenceCurrent : tweenCurrent);
 
             if (hasSequence)
             {

@@ -44,7 +44,7 @@ namespace JalleVik.Core.UISystem.Animations.Dotween.Popups
         {
             // The fade starts at zero through From, while the drop below the rest spot is only set
             // in OnStart, after any delay has passed.
-            var sq = DOTween
+            return DOTween
                 .Sequence()
                 .Append(targetCanvasGroup.DOFade(1f, duration).From(0f).SetEase(easeType))
                 .Join(targetRectTransform.DOAnchorPosY(initialPosition.y, duration))
@@ -56,8 +56,6 @@ namespace JalleVik.Core.UISystem.Animations.Dotween.Popups
                     targetRectTransform.anchoredPosition =
                         new Vector2(initialPosition.x, initialPosition.y - moveUpDistance);
                 });
-
-            return sq;
         }
     }
 }
