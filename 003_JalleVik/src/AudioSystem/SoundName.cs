@@ -5,7 +5,7 @@ namespace JalleVik.AudioSystem
 {
     /// <summary>
     /// Assets store these explicit numbers, so never renumber a member. Effects take values below
-    /// 100 and music starts at 100, so add new effects after 27 and new music after 105.
+    /// 100 and music starts at 100, so add new effects after 37 and new music after 105.
     /// </summary>
     [Serializable]
     public enum SoundName

@@ -23,7 +23,7 @@ namespace JalleVik.CoreSystems.NetworkingConnect
         /// Any reachability value other than NotReachable (0) counts as connected. This means a
         /// network is reachable, not that a given host answers.
         /// </summary>
-        public bool IsConnectedToNetwork() => (uint)Application.internetReachability > 0U;
+        public bool IsConnectedToNetwork() => Application.internetReachability != NetworkReachability.NotReachable;
 
         /// <summary>
         /// Nothing is shown if no listener is subscribed to the static event. actionOnAgree is

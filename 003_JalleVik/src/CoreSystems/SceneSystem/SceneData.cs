@@ -12,7 +12,7 @@ namespace JalleVik.CoreSystems.SceneSystem
         #region Readonly
 
         /// <summary>
-        /// Not serialized, because it is a property. Nothing shown here sets it to true.
+        /// Not serialized, because it is a property. Nothing in the game sets it to true.
         /// </summary>
         public bool IsLoaded { get; set; }
 

@@ -111,8 +111,8 @@ namespace JalleVik.CoreSystems.SceneSystem
         /// <summary>
         /// A delay of 0 ms waits about one frame per poll.
         /// </summary>
-        private static readonly int DELAY_OPERATION = Convert.ToInt32(0);
-        private static readonly int DELAY_UNLOAD = Convert.ToInt32(0);
+        private static readonly int DELAY_OPERATION = 0;
+        private static readonly int DELAY_UNLOAD = 0;
         private static readonly string BOOTSTRAPPER_SCENE_NAME = "InitGameScene";
 
         private SceneGroup currentSceneGroup = null;
@@ -184,7 +184,7 @@ namespace JalleVik.CoreSystems.SceneSystem
             await UnloadSceneGroupAsync(cancellationToken);
 
             currentSceneGroup = sceneGroup ??
-                                throw new System.ArgumentNullException(nameof(sceneGroup),
+                                throw new ArgumentNullException(nameof(sceneGroup),
                                     "Scene group cannot be null.");
             if (currentSceneGroup.Scenes.Count == 0)
             {
@@ -319,18 +319,18 @@ namespace JalleVik.CoreSystems.SceneSystem
         {
             // The group is saved first because UnLoadGroupSceneRecent sets currentSceneGroup to
             // null.
-            var sceneGroupPriority = currentSceneGroup;
+            var groupToReload = currentSceneGroup;
             await UnLoadGroupSceneRecent();
-            LoadSceneGroup(sceneGroupPriority, true, onLoadedCompleted);
+            LoadSceneGroup(groupToReload, true, onLoadedCompleted);
         }
 
         public async UniTask ReloadSceneGroupRecent(IProgress<float> progress = null,
             System.Threading.CancellationToken cancellationToken = default)
         {
-            var sceneGroupPriority = currentSceneGroup;
+            var groupToReload = currentSceneGroup;
             // The given cancellationToken is passed on to both the unload and the load.
             await UnLoadGroupSceneRecent(cancellationToken);
-            await LoadSceneGroupAsync(sceneGroupPriority, progress, true, default, cancellationToken);
+            await LoadSceneGroupAsync(groupToReload, progress, true, default, cancellationToken);
         }
 
         public SceneGroupData GetRandomSceneGroupData()
@@ -351,10 +351,10 @@ namespace JalleVik.CoreSystems.SceneSystem
             var scenesToUnload = new List<string>();
             // The active scene and the bootstrapper scene are kept. Every other loaded scene is
             // unloaded, not just those of the group.
-            var activeScene = SceneManager.GetActiveScene().name;
+            var activeSceneName = SceneManager.GetActiveScene().name;
             var sceneCount = SceneManager.sceneCount;
 
-            CollectUnloadableScenes(scenesToUnload, activeScene, sceneCount);
+            CollectUnloadableScenes(scenesToUnload, activeSceneName, sceneCount);
 
             if (scenesToUnload.Count == 0)
             {
@@ -406,7 +406,7 @@ namespace JalleVik.CoreSystems.SceneSystem
         }
 
         public async UniTask UnLoadGroupSceneRecent(System.Threading.CancellationToken cancellationToken = default,
-            Action onLoadedCompleted = null)
+            Action onUnloadedCompleted = null)
         {
             if (currentSceneGroup == null)
             {
@@ -431,7 +431,7 @@ namespace JalleVik.CoreSystems.SceneSystem
 
             await OnReleaseResources(cancellationToken);
             OnSignalSceneGroupUnloaded();
-            onLoadedCompleted?.Invoke();
+            onUnloadedCompleted?.Invoke();
         }
 
         private void UnloadSceneAsync(List<string> scenes, AsyncOperationGroup asyncOperationGroup)
@@ -463,7 +463,7 @@ namespace JalleVik.CoreSystems.SceneSystem
             OnSceneUnloaded?.Invoke(sceneName);
         }
 
-        private void CollectUnloadableScenes(List<string> scenes, string activeScene, int sceneCount)
+        private void CollectUnloadableScenes(List<string> scenes, string activeSceneName, int sceneCount)
         {
             if (currentSceneGroup == null) return;
 
@@ -475,7 +475,7 @@ namespace JalleVik.CoreSystems.SceneSystem
 
                 if (!scene.isLoaded) continue;
                 var sceneName = scene.name;
-                if (sceneName == activeScene || sceneName == BOOTSTRAPPER_SCENE_NAME) continue;
+                if (sceneName == activeSceneName || sceneName == BOOTSTRAPPER_SCENE_NAME) continue;
                 scenes.Add(sceneName);
             }
         }
@@ -506,7 +506,7 @@ namespace JalleVik.CoreSystems.SceneSystem
         {
             // The GC is run only after Unity has released the unused assets.
             await Resources.UnloadUnusedAssets().WithCancellation(cancellationToken);
-            System.GC.Collect();
+            GC.Collect();
         }
 
         public void OnRelease()

@@ -35,8 +35,8 @@ namespace JalleVik.CoreSystems.SceneSystem
 
         public SceneGroupSO Get(string groupName)
         {
-            sceneGroupDictionary.TryGetValue(groupName, out var sceneGroup);
-            return sceneGroup;
+            sceneGroupDictionary.TryGetValue(groupName, out var sceneGroupSO);
+            return sceneGroupSO;
         }
         
         public IEnumerable<SceneGroupSO> GetAll()

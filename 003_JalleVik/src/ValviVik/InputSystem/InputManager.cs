@@ -114,12 +114,12 @@ namespace JalleVik.ValviVik.InputSystem
         /// <summary>
         /// Bật hoặc tắt nhận input.
         /// </summary>
-        public void SetInputEnabled(bool enabled)
+        public void SetInputEnabled(bool isEnabled)
         {
             // Disabling wipes the whole state, so after re-enabling every button starts released
             // and the next hold counts as a fresh press.
-            inputEnabled = enabled;
-            if (!enabled)
+            inputEnabled = isEnabled;
+            if (!isEnabled)
                 state = default;
         }
         /// <summary>

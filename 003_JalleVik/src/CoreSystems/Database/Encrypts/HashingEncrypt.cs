@@ -16,7 +16,7 @@ namespace JalleVik.CoreSystems.Database.Encrypts
 
         public string Encrypt(string plainText) => this.Encrypt(plainText, DEFAULT_KEY);
 
-        public string Encrypt(string json, string key)
+        public string Encrypt(string plainText, string key)
         {
             using var aes = Aes.Create();
             aes.Key = HashKey(key);
@@ -25,7 +25,7 @@ namespace JalleVik.CoreSystems.Database.Encrypts
             output.Write(aes.IV, 0, aes.IV.Length);
             using (var crypto = new CryptoStream(output, aes.CreateEncryptor(), CryptoStreamMode.Write))
             {
-                var bytes = Encoding.UTF8.GetBytes(json);
+                var bytes = Encoding.UTF8.GetBytes(plainText);
                 crypto.Write(bytes, 0, bytes.Length);
             }
             return Convert.ToBase64String(output.ToArray());

@@ -16,10 +16,10 @@ namespace JalleVik.CoreSystems.Database.Encrypts
         /// <summary>
         /// Encrypts plain text using a custom key.
         /// </summary>
-        /// <param name="json">The text to encrypt. Must not be null.</param>
+        /// <param name="plainText">The text to encrypt. Must not be null.</param>
         /// <param name="key">The custom encryption key.</param>
         /// <returns>The encrypted text.</returns>
-        string Encrypt(string json, string key);
+        string Encrypt(string plainText, string key);
 
         /// <summary>
         /// Decrypts cipher text using the default key.

@@ -174,8 +174,7 @@ namespace JalleVik.CoreSystems.Database.Services
             if (!IsInitialized || (!overwrite && File.Exists(path)))
                 return;
 
-            var json = Serialize(data, isEncrypt);
-            File.WriteAllText(path, json);
+            File.WriteAllText(path, Serialize(data, isEncrypt));
         }
 
         public async UniTask SaveDataAsync<T>(T data, bool isEncrypt, bool overwrite = false)
@@ -184,8 +183,7 @@ namespace JalleVik.CoreSystems.Database.Services
             if (!IsInitialized || (!overwrite && File.Exists(path)))
                 return;
 
-            var json = Serialize(data, isEncrypt);
-            await File.WriteAllTextAsync(path, json);
+            await File.WriteAllTextAsync(path, Serialize(data, isEncrypt));
         }
         #endregion
 

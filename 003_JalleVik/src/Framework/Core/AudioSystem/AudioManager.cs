@@ -65,10 +65,10 @@ namespace JalleVik.Framework.Core.AudioSystem
 
             audioSourceSFXRoot = new GameObject(SFX_AUDIO_SOURCE_NAME).transform;
             // The pool is created with 10 and parents its sources under the SFX root.
-            audioSourcePool = new AudioSourcePool(audioSourceSFXRoot.transform, 10);
+            audioSourcePool = new AudioSourcePool(audioSourceSFXRoot, 10);
 
             audioSourceMusic.transform.SetParent(transform);
-            audioSourceSFXRoot.transform.SetParent(transform);
+            audioSourceSFXRoot.SetParent(transform);
         }
 
         public float Progress
@@ -128,10 +128,10 @@ namespace JalleVik.Framework.Core.AudioSystem
 
         public void PlayBackgroundMusic(long mappingIdentifier, bool isLoop)
         {
-            var reComputeMappingIdentifier = GetBackgroundMusicClip(mappingIdentifier);
-            if (reComputeMappingIdentifier != null)
+            var clip = GetBackgroundMusicClip(mappingIdentifier);
+            if (clip != null)
             {
-                OnPlayMusic(reComputeMappingIdentifier, isLoop);
+                OnPlayMusic(clip, isLoop);
             }
         }
 
@@ -152,32 +152,32 @@ namespace JalleVik.Framework.Core.AudioSystem
 
         public void PlayBackgroundMusicFade(SoundName soundName, float fadeDuration = 0.35f, bool isLoop = true)
         {
-            var reComputeMappingIdentifier = GetBackgroundMusicClip((int)soundName);
-            if (reComputeMappingIdentifier != null)
+            var clip = GetBackgroundMusicClip((int)soundName);
+            if (clip != null)
             {
-                PlayMusicFade(reComputeMappingIdentifier, fadeDuration, isLoop);
+                PlayMusicFade(clip, fadeDuration, isLoop);
             }
         }
 
         public void PlaySFX(long mappingIdentifier)
         {
-            var reComputeMappingIdentifier = GetSFXClip(mappingIdentifier);
-            if (reComputeMappingIdentifier != null)
+            var clip = GetSFXClip(mappingIdentifier);
+            if (clip != null)
             {
-                OnPlaySFX(reComputeMappingIdentifier);
+                OnPlaySFX(clip);
             }
         }
 
         public AudioPlaybackHandle PlaySFXHandle(long mappingIdentifier, AudioPlayOptions options)
         {
-            var reComputeMappingIdentifier = GetSFXClip(mappingIdentifier);
-            if (reComputeMappingIdentifier == null)
+            var clip = GetSFXClip(mappingIdentifier);
+            if (clip == null)
             {
                 // Unknown ids give the Invalid handle, whose Stop and SetVolume do nothing.
                 return AudioPlaybackHandle.Invalid;
             }
 
-            return PlaySFX(reComputeMappingIdentifier, options);
+            return PlaySFX(clip, options);
         }
 
         public AudioPlaybackHandle PlaySFXHandle(SoundName soundName, float volume = 1f)

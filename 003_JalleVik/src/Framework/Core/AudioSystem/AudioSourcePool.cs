@@ -37,8 +37,7 @@ namespace JalleVik.Framework.Core.AudioSystem
             // Khởi tạo sẵn “poolSize” AudioSource
             for (var i = 0; i < poolSize; i++)
             {
-                var col = CreateSource();
-                availableSources.Enqueue(col);
+                availableSources.Enqueue(CreateSource());
             }
 
             IsInitialized = true;
@@ -92,8 +91,7 @@ namespace JalleVik.Framework.Core.AudioSystem
             // This only adds sources. Extra idle sources created under load are kept.
             while (availableSources.Count < poolSize)
             {
-                var src = CreateSource();
-                availableSources.Enqueue(src);
+                availableSources.Enqueue(CreateSource());
             }
         }
 

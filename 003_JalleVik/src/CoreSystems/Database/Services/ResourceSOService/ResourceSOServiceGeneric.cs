@@ -62,7 +62,7 @@ namespace JalleVik.CoreSystems.Database.Services.ResourceSOService
 
         public static implicit operator ResourceSOServiceGeneric<T>(string resourcePath) => new(resourcePath);
 
-        public string ToDebugString() => $"ResourceSOServiceBase<{typeof(T).Name}> | Path: {RESOURCE_PATH}";
+        public string ToDebugString() => $"ResourceSOServiceGeneric<{typeof(T).Name}> | Path: {RESOURCE_PATH}";
 
         #region Object Overrides
         /// <summary>
