@@ -152,11 +152,11 @@ public class GameGlobalBoostrapper : JalleVik.CoreSystems.Init.InitBoostrapper.I
             return;
         }
 
-        var sceneGroupData = sceneGroupManager.GetSceneGroupData("GAMEPLAY");
+        var sceneGroupData = sceneGroupManager.GetSceneGroupData(SceneGroupContainer.GameplayGroupName);
         var sceneGroup = sceneGroupData?.SceneGroup.Value;
         if (sceneGroup == null)
         {
-            Debug.LogWarning($"[{nameof(GameGlobalBoostrapper)}] Cannot load scene group: {"GAMEPLAY"}");
+            Debug.LogWarning($"[{nameof(GameGlobalBoostrapper)}] Cannot load scene group: {SceneGroupContainer.GameplayGroupName}");
             return;
         }
 
@@ -234,7 +234,7 @@ public class GameGlobalBoostrapper : JalleVik.CoreSystems.Init.InitBoostrapper.I
             CompostRemaining = GameplayLevelManager.LevelState.CompostRemaining,
             DeckCount = GameplaySession.DrawPileCount,
             MomentumLevel = GameplaySession.MomentumLevel,
-            MaxMomentumLevel = 3,
+            MaxMomentumLevel = MomentumState.MaxLevel,
             BasketCapacity = GameplayLevelManager.LevelState.BasketCapacity,
             BasketFruits = GameplaySession.BasketFruits,
             GetFruitIcon = HarvestFruitDataController.GetFruitIcon,
@@ -570,7 +570,7 @@ public class GameGlobalBoostrapper : JalleVik.CoreSystems.Init.InitBoostrapper.I
         }
 
         // The unload is cancelled if this object is destroyed.
-        await sceneGroupManager.UnloadSceneGroupAsync("GAMEPLAY", this.GetCancellationTokenOnDestroy());
+        await sceneGroupManager.UnloadSceneGroupAsync(SceneGroupContainer.GameplayGroupName, this.GetCancellationTokenOnDestroy());
     }
 
     private void RetryRun()

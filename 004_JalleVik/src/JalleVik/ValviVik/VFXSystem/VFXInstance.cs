@@ -36,9 +36,9 @@ namespace JalleVik.ValviVik.VFXSystem
             followOffset = options.Position;
 
             Transform cachedTransform = transform;
-            // Both branches pass Parent. When worldPositionStays is true, world space is kept; the
-            // local or world values are set just below anyway.
-            cachedTransform.SetParent(options.FollowParent ? options.Parent : options.Parent, !options.UseLocalSpace);
+            // When worldPositionStays is true, world space is kept; the local or world values are
+            // set just below anyway.
+            cachedTransform.SetParent(options.Parent, !options.UseLocalSpace);
 
             if (options.UseLocalSpace)
             {

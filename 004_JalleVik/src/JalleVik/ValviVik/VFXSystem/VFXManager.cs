@@ -32,7 +32,7 @@ namespace JalleVik.ValviVik.VFXSystem
 
             // A duplicate singleton stops here, so it never creates a pool root or binds to
             // runtime data.
-            if (Utils.PersistentSingleton<VFXManager>.TryGetInstance != this)
+            if (TryGetInstance != this)
                 return;
 
             if (poolRoot == null)

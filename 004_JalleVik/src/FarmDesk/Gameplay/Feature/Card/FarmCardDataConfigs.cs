@@ -11,8 +11,8 @@ namespace FarmDesk.Gameplay.Feature.Card
         public FarmCardDataConfigs(ISODataLoader<FarmCardSO> loader)
             : base(
                 loader,
-                value => value.CardDTO.Id,
-                value => value.CardDTO)
+                so => so.CardDTO.Id,
+                so => so.CardDTO)
         {
         }
     }

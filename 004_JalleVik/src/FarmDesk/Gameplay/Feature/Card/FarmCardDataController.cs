@@ -101,8 +101,7 @@ namespace FarmDesk.Gameplay.Feature.Card
             {
                 // When no single sprite loads at the path, the first sprite found there is used,
                 // as with a sliced sheet.
-                Sprite[] sprites = Resources.LoadAll<Sprite>(resourcePath);
-                sprite = sprites.FirstOrDefault();
+                sprite = Resources.LoadAll<Sprite>(resourcePath).FirstOrDefault();
             }
 
             // Misses are cached as null too, so a bad path is only looked up once.

@@ -190,7 +190,7 @@ namespace FarmDesk.Gameplay.Feature.GameState
             return result;
         }
 
-        public bool TryConsumeLastSellHarvestResult(out SellHarvestResult result)
+        public bool TryDequeueSellHarvestResult(out SellHarvestResult result)
         {
             if (pendingSellHarvestResults.Count <= 0)
             {

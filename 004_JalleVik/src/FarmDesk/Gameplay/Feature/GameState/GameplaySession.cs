@@ -108,7 +108,7 @@ namespace FarmDesk.Gameplay.Feature.GameState
             {
                 RunState?.CommitHarvestedFruit(result.FruitCount);
             }
-            ResolveLastSellHarvestIfNeeded();
+            ResolvePendingSellHarvests();
             return result;
         }
 
@@ -138,7 +138,7 @@ namespace FarmDesk.Gameplay.Feature.GameState
             // A manual sale is resolved directly. Its queued copy is then dequeued so it is not
             // resolved a second time. This assumes the queue held nothing older.
             ResolveSoldHarvest(result);
-            LevelManager.TryConsumeLastSellHarvestResult(out _);
+            LevelManager.TryDequeueSellHarvestResult(out _);
             return result;
         }
 
@@ -146,9 +146,9 @@ namespace FarmDesk.Gameplay.Feature.GameState
         /// Drains every sale queued during the last action, because one stack can trigger several
         /// sales.
         /// </summary>
-        private void ResolveLastSellHarvestIfNeeded()
+        private void ResolvePendingSellHarvests()
         {
-            while (LevelManager.TryConsumeLastSellHarvestResult(out var result))
+            while (LevelManager.TryDequeueSellHarvestResult(out var result))
             {
                 ResolveSoldHarvest(result);
             }

@@ -1,4 +1,5 @@
 using System;
+using FarmDesk.Gameplay.Feature.Harvest;
 
 namespace FarmDesk.Gameplay.Feature.GameState
 {
@@ -43,7 +44,7 @@ namespace FarmDesk.Gameplay.Feature.GameState
             MaxDay = Math.Max(1, dto != null ? dto.HarvestTurnCount : 4);
             CompostRemaining = Math.Max(0, dto != null ? dto.CompostActionCount : 2);
             HandSize = Math.Max(1, dto != null ? dto.HandSize : 5);
-            BasketCapacity = Math.Max(1, dto != null ? dto.BasketCapacity : 5);
+            BasketCapacity = Math.Max(1, dto != null ? dto.BasketCapacity : HarvestBasket.DefaultCapacity);
 
             // Raises score and turn events so listeners show the reset values straight away.
             RaiseStateEvents();

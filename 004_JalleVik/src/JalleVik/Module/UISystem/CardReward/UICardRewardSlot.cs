@@ -128,7 +128,7 @@ namespace JalleVik.Module.UISystem.CardReward
             if (nameText == null)
             {
                 TextMeshProUGUI[] texts = GetComponentsInChildren<TextMeshProUGUI>(true);
-                if (nameText == null && texts.Length > 0)
+                if (texts.Length > 0)
                 {
                     nameText = texts[0];
                 }

@@ -129,9 +129,9 @@ namespace JalleVik.Module.UISystem.Compost
 
             if (nameText == null)
             {
-                var names = GetComponentsInChildren<TextMeshProUGUI>(true);
-                if (names.Length > 0)
-                    nameText = names[0];
+                var texts = GetComponentsInChildren<TextMeshProUGUI>(true);
+                if (texts.Length > 0)
+                    nameText = texts[0];
             }
         }
 

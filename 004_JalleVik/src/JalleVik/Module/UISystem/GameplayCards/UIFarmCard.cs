@@ -112,7 +112,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
             if (nameText == null)
             {
                 TextMeshProUGUI[] texts = GetComponentsInChildren<TextMeshProUGUI>(true);
-                if (nameText == null && texts.Length > 0)
+                if (texts.Length > 0)
                 {
                     nameText = texts[0];
                 }

@@ -226,7 +226,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
 
         private void MoveToPointer(PointerEventData eventData)
         {
-            if (eventData == null || !(rectTransform?.parent is RectTransform parentRect))
+            if (eventData == null || rectTransform?.parent is not RectTransform parentRect)
             {
                 return;
             }

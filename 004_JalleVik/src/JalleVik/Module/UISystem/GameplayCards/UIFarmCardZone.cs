@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using FarmDesk.Gameplay.Feature.Card;
+using JalleVik.AudioSystem;
+using JalleVik.Framework.Core.AudioSystem;
 using UnityEngine;
 
 namespace JalleVik.Module.UISystem.GameplayCards
@@ -260,7 +262,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
             // parent space; otherwise it tweens from where it is.
             if (isNewCard && controller != null && controller.TryGetDeckButtonPointIn(rectTransform.parent as RectTransform, out Vector2 deckPoint))
             {
-                PlaySfx(AudioSystem.SoundName.SOUND_EFFECT_MOVE_CARD);
+                PlaySfx(SoundName.SOUND_EFFECT_MOVE_CARD);
                 rectTransform.anchoredPosition = deckPoint;
                 rectTransform.localScale = cardLocalScale * Mathf.Max(0.01f, dealStartScale);
                 rectTransform.localRotation = Quaternion.Euler(0f, 0f, -18f);
@@ -281,9 +283,9 @@ namespace JalleVik.Module.UISystem.GameplayCards
             });
         }
 
-        private static void PlaySfx(AudioSystem.SoundName soundName)
+        private static void PlaySfx(SoundName soundName)
         {
-            LocatorService.GetMonoInstance<JalleVik.Framework.Core.AudioSystem.AudioManager>()?.PlaySFX((long)soundName);
+            LocatorService.GetMonoInstance<AudioManager>()?.PlaySFX((long)soundName);
         }
     }
 }

@@ -687,8 +687,7 @@ namespace JalleVik.Module.UISystem.GameplayCards
 
         private static void PlaySfx(SoundName soundName)
         {
-            AudioManager audioManager = LocatorService.GetMonoInstance<AudioManager>();
-            audioManager?.PlaySFX((long)soundName);
+            LocatorService.GetMonoInstance<AudioManager>()?.PlaySFX((long)soundName);
         }
 
         public class Data

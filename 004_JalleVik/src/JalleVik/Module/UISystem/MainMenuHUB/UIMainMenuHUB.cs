@@ -6,7 +6,6 @@ using JalleVik.Core.UISystem.UIAttribute.UIMappingIdentifierAttribute;
 using JalleVik.Core.UISystem.UICoreSystem;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI;
 using System;
 
 namespace JalleVik.Module.UISystem.MainMenuHUB
@@ -52,9 +51,9 @@ namespace JalleVik.Module.UISystem.MainMenuHUB
 		public override void Show(params object[] parameter)
 		{
 			// A call without Data keeps the earlier callbacks.
-			if (parameter == null || parameter.Length == 0 || parameter[0] is not Data param) return;
+			if (parameter == null || parameter.Length == 0 || parameter[0] is not Data newData) return;
 
-			data = param;
+			data = newData;
 		}
 
 		public class Data
@@ -65,7 +64,7 @@ namespace JalleVik.Module.UISystem.MainMenuHUB
 	}
 
 	[UILoadOnStartup(false)]
-	[UIMappingIdentifier(7)]
+	[UIMappingIdentifier(UIConfig.MainMenuHUB.Id)]
 	[UILoadResourcePath("UI.MainMenuHUB/UI.MainMenuHUB")]
 	[UILoadMethod(UILoadMethod.RESOURCES)]
 	[DisallowMultipleComponent]

@@ -54,9 +54,9 @@ namespace JalleVik.Module.UISystem.RunResult
 		{
 			// Anything other than a Data first parameter is ignored and the previous data and
 			// texts stay.
-			if (parameter == null || parameter.Length == 0 || parameter[0] is not Data param) return;
+			if (parameter == null || parameter.Length == 0 || parameter[0] is not Data newData) return;
 
-			data = param;
+			data = newData;
 			// The format overload writes the number without a new string per call.
 			completedDaysText?.SetText("{0}", data.CompletedDays);
 			totalMoneyText?.SetText("{0}", data.TotalMoney);
@@ -107,7 +107,7 @@ namespace JalleVik.Module.UISystem.RunResult
 	}
 
 	[UILoadOnStartup(false)]
-	[UIMappingIdentifier(26)]
+	[UIMappingIdentifier(UIConfig.RunResult.Id)]
 	[UILoadResourcePath("UI.RunResult/UI.RunResult")]
 	[UILoadMethod(UILoadMethod.RESOURCES)]
 	[DisallowMultipleComponent]

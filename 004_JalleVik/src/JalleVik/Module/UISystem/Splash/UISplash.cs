@@ -27,7 +27,7 @@ namespace JalleVik.Module.UISystem.Splash
         public override void Show(params object[] parameter)
         {
             // Stops any earlier progress coroutine so two loops never write to the bar at once.
-            StopCoroutines();
+            StopInitProgressCoroutine();
             ResolveReferences();
             // Turns the slider back on after an earlier end of the splash faded and switched it
             // off.
@@ -70,7 +70,7 @@ namespace JalleVik.Module.UISystem.Splash
         private IEnumerator EndSplashCoroutine(System.Action onComplete = null)
         {
             // Only the progress loop is stopped; this coroutine keeps running.
-            StopCoroutines();
+            StopInitProgressCoroutine();
             // One wait before the fade and one for the fade to play out, about two seconds in
             // total.
             yield return new WaitForSeconds(CHANGE_DURATION);
@@ -228,10 +228,10 @@ namespace JalleVik.Module.UISystem.Splash
 
         public void OnRelease()
         {
-            StopCoroutines();
+            StopInitProgressCoroutine();
         }
 
-        private void StopCoroutines()
+        private void StopInitProgressCoroutine()
         {
             if (initProgressCoroutine != null)
             {

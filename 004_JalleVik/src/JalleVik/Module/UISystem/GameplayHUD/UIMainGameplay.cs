@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using FarmDesk.Gameplay.Feature.Card;
 using FarmDesk.Gameplay.Feature.GameState;
 using FarmDesk.Gameplay.Feature.Harvest;
+using FarmDesk.Gameplay.Feature.Scoring;
 using JalleVik.AudioSystem;
 using JalleVik.Core.UISystem.UICoreSystem;
 using JalleVik.Framework.Core.AudioSystem;
@@ -36,12 +37,12 @@ namespace JalleVik.Module.UISystem.GameplayHUD {
             /// Sets how many momentum points are spawned; the meter lights the first MomentumLevel
             /// of them.
             /// </summary>
-            public int MaxMomentumLevel = 3;
+            public int MaxMomentumLevel = MomentumState.MaxLevel;
             /// <summary>
             /// Read only when Show runs or the basket event reports a different capacity; at least
             /// one slot is always spawned.
             /// </summary>
-            public int BasketCapacity = 5;
+            public int BasketCapacity = HarvestBasket.DefaultCapacity;
             public IReadOnlyList<FruitType> BasketFruits;
             public Func<FruitType, Sprite> GetFruitIcon;
             public Action OnSettingButtonClicked;
